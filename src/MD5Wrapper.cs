@@ -1,0 +1,34 @@
+using System;
+using System.Text;
+using System.Security.Cryptography;//libreria necesaria
+
+using UnityEngine;
+
+[NotRenamed]
+[NotConverted] //This class does not do anything Unity related and can be used as is.
+
+public static class MD5Wrapper {
+		
+	[NotRenamed] 
+	public static string Md5Sum (string strToEncrypt)
+	{
+		System.Text.UTF8Encoding ue=new System.Text.UTF8Encoding ();
+		byte[] bytes =ue.GetBytes(strToEncrypt);
+ 
+		// hash bytes
+		MD5CryptoServiceProvider md5=new System.Security.Cryptography.MD5CryptoServiceProvider ();
+		byte[] hashBytes=md5.ComputeHash(bytes);
+ 
+		// Convert the hash bytes to a string (base 16)
+		string hashString="";
+ 
+		for (int i=0;i<hashBytes.Length;i++)
+		{
+		// Each byte becomes two lowercase hex digits. The pad keeps a leading zero, so 10 gives
+		// "0a" rather than "a".
+		hashString+=System.Convert.ToString(hashBytes[i],16).PadLeft(2,'0');
+		}
+ 
+		return hashString.PadLeft(32,'0');
+ 	}
+}

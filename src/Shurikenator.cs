@@ -1,0 +1,176 @@
+using System;
+using UnityEngine;
+using Fabric;
+
+/// <summary>
+/// Throwing-star weapon that fires three stars in a line on each ShootGun call.
+/// </summary>
+public class Shurikenator : Weapon
+{
+    public AudioSource gunShotAudio;
+    Vector3 lastPosition;
+    public GameObject weaponProjectile;
+    private int bulletsFired;
+    public float projectileSpeed = 5;
+    protected void Start () {
+        base.Start();
+        int fireRateInt = (int)fireRate;
+        // Pool holds (int)fireRate stars; each call consumes three, so a fireRate that is not a
+        // multiple of three runs past the end on the last call.
+        for (int x = 0; x < fireRateInt; x++)
+        {
+            GameObject instantiatedProjectile =
+                Instantiate(
+                weaponProjectile, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+
+            Rigidbody rbody = instantiatedProjectile.AddComponent(typeof(Rigidbody)) as Rigidbody;
+            rbody.useGravity = false;
+            SphereCollider col = instantiatedProjectile.AddComponent(typeof(SphereCollider)) as SphereCollider;
+            col.isTrigger = true;
+            col.radius = .25f;
+
+            Projectiles instantiatedPrg =
+                instantiatedProjectile.AddComponent(typeof(Projectiles)) as Projectiles;
+            instantiatedProjectile.SetActive(false);
+            instantiatedPrg.explosion = hitEffect;
+            m_Projectiles.Add(instantiatedProjectile);
+        }
+	}
+	
+	// Update is called once per frame
+	protected void Update ()
+    {
+        base.Update();
+	}
+
+    public override void SetForPlayer()
+    {
+        accuracy = .8f;
+        damage = 3.33f;
+        fireRate = 12;
+        range = 10;
+        // Inspector stats replace the defaults above; weaponInfo.fireRate 120 gives 12 stars, that
+        // is four calls.
+        accuracy = weaponInfo.accuracy / 100.0f;
+        damage = weaponInfo.damage;
+        fireRate = Mathf.Round(weaponInfo.fireRate / 10);
+        range = weaponInfo.range;
+    }
+
+    public override void CeaseFire()
+    {
+        CancelInvoke("ShootGun");
+        isFiring = false;
+        bulletsFired = 0;
+    }
+
+    public override void Fire()
+    {
+        if (!muzzleJoint.activeSelf)
+        {
+            muzzleJoint.SetActive(true);
+        }
+        if (target != null && !isFiring)
+        {
+            if (bulletsFired >= (int)fireRate)
+            {
+                CancelInvoke("ShootGun");
+                isFiring = false;
+                bulletsFired = 0;
+            }
+            else
+            {
+                // The interval is three times that of the single-shot weapons because each call
+                // fires three stars; fireRate 12 gives 0.5 seconds.
+                float interval = 2.0f / (fireRate/3);
+                InvokeRepeating("ShootGun", .01f, interval);
+                isFiring = true;
+            }
+        }
+        if (isFiring)
+        {
+            // Resets the star counter while firing, so each call to Fire restarts the volley at
+            // pool index 0.
+            bulletsFired = 0;
+        }
+    }
+
+    void ShootGun()
+    {
+        if (target != null )
+        {
+            for (int x = 0; x < 3; x++)
+            {
+                isTrueFiring = true;
+                Vector3
+                targetBody = target.transform.position;
+                targetBody.y += 2;
+                lastPosition = targetBody;
+                //Play the fire animation
+
+                Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
+                instantiatedPrg.gameObject.name = "ShurikenProj" + bulletsFired;
+                instantiatedPrg.gameObject.SetActive(true);
+                instantiatedPrg.life = Time.time;
+                instantiatedPrg.isActive = true;
+                Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+                prjectileAnimation.Stop();
+                prjectileAnimation.Play();
+                instantiatedPrg.isActive = true;
+                // The second and third stars are placed 1.5 units behind the previous star along
+                // its forward axis, forming a trail.
+                if (x > 0)
+                {
+                    instantiatedPrg.gameObject.transform.position = m_Projectiles[bulletsFired - 1].transform.position - m_Projectiles[bulletsFired - 1].transform.forward*1.5f;
+                }
+                else
+                {
+                    instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position + muzzleJoint.transform.forward;
+                }
+                instantiatedPrg.projectileLife = range / projectileSpeed;
+                float offsetx = target.transform.position.x - lastPosition.x;
+                float offsety = (target.transform.position.y + 2) - lastPosition.y;
+                float offsetz = target.transform.position.z - lastPosition.z;
+                Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
+                gunShotAudio.Play();
+                Vector3 n = Vector3.Normalize(predictedPos - transform.position);
+                Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
+                // Random.Range with integers excludes the upper bound, so i is always 0 and the
+                // else branch never runs.
+                int i = UnityEngine.Random.Range(0, 1);
+                float accuracyLeftOver = 1 - accuracy;
+                float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
+                // Lerp weight accuracy + randAccuracy ranges from accuracy to 1; at 1 this gives n
+                // + n, which points along n.
+                if (i == 0)
+                    instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
+                else
+                    instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+
+                instantiatedPrg.projectileSpeed = projectileSpeed;
+                instantiatedPrg.damage = damage;
+                instantiatedPrg.m_isEnemy = isEnemy;
+                instantiatedPrg.gameObject.transform.forward = instantiatedPrg.direction;
+
+                bulletsFired++;
+            }
+
+            // Checked after all three stars, so the counter can pass (int)fireRate before the
+            // volley stops.
+            if (bulletsFired >= (int)fireRate)
+            {
+                CancelInvoke("ShootGun");
+                isFiring = false;
+                bulletsFired = 0;
+            }
+        }
+        else
+        {
+            CancelInvoke("ShootGun");
+            isFiring = false;
+            bulletsFired = 0;
+        }
+
+    }
+
+}

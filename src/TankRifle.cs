@@ -1,0 +1,154 @@
+using System;
+using UnityEngine;
+using Fabric;
+
+/// <summary>
+/// Tank cannon; Start fixes its stats, so the pool always holds four shells.
+/// </summary>
+public class TankRifle : Weapon
+{
+    public AudioSource gunShotAudio;
+    Vector3 lastPosition;
+    public GameObject weaponProjectile;
+    private int bulletsFired;
+    public float projectileSpeed = 5;
+	protected void Start () {
+        base.Start();
+        accuracy = 1;
+        fireRate = 4;
+        // Only non-enemy tanks get damage 120; enemy damage stays as set by the base class.
+        if (!isEnemy)
+            damage = 120;
+        range = 16;
+        int fireRateInt = (int)fireRate;
+        for (int x = 0; x < fireRateInt; x++)
+        {
+            GameObject instantiatedProjectile =
+                Instantiate(
+                weaponProjectile, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+
+            Rigidbody rbody = instantiatedProjectile.AddComponent(typeof(Rigidbody)) as Rigidbody;
+            rbody.useGravity = false;
+            SphereCollider col = instantiatedProjectile.AddComponent(typeof(SphereCollider)) as SphereCollider;
+            col.isTrigger = true;
+            // A large trigger radius makes shells easier to hit with than the 0.25 used by smaller
+            // projectiles.
+            col.radius = 1.1f;
+
+            Projectiles instantiatedPrg =
+                instantiatedProjectile.AddComponent(typeof(Projectiles)) as Projectiles;
+            instantiatedProjectile.SetActive(false);
+            instantiatedPrg.explosion = hitEffect;
+            m_Projectiles.Add(instantiatedProjectile);
+        }
+	}
+	
+	// Update is called once per frame
+	protected void Update ()
+    {
+        base.Update();
+	}
+
+    public override void CeaseFire()
+    {
+        CancelInvoke("ShootGun");
+        isFiring = false;
+        bulletsFired = 0;
+    }
+
+    public override void Fire()
+    {
+        if (!muzzleJoint.activeSelf)
+        {
+            muzzleJoint.SetActive(true);
+        }
+        if (target != null && !isFiring)
+        {
+            if (bulletsFired >= (int)fireRate)
+            {
+                CancelInvoke("ShootGun");
+                isFiring = false;
+                bulletsFired = 0;
+            }
+            else
+            {
+                // With the fixed fire rate of 4, shells leave every 0.5 seconds and a full volley
+                // takes about 1.5 seconds.
+                float interval = 2.0f / fireRate;
+                InvokeRepeating("ShootGun", .01f, interval);
+                isFiring = true;
+            }
+        }
+        if (isFiring)
+        {
+            // Resets the shot counter while firing, so each call to Fire restarts the volley at
+            // pool index 0.
+            bulletsFired = 0;
+        }
+    }
+
+    void ShootGun()
+    {
+        if (target != null )
+        {
+            isTrueFiring = true;
+
+            // Unlike the other weapons there is no +2 height offset, so the shell aims at the
+            // target's pivot.
+            Vector3
+            targetBody = target.transform.position;
+            lastPosition = targetBody;
+            //Play the fire animation
+
+            Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
+            instantiatedPrg.gameObject.name = "TankProj" + bulletsFired;
+            instantiatedPrg.gameObject.SetActive(true);
+            instantiatedPrg.life = Time.time;
+            instantiatedPrg.isActive = true;
+            Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+            prjectileAnimation.Stop();
+            prjectileAnimation.Play();
+            instantiatedPrg.isActive = true;
+            instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
+            // Range 16 at the default speed of 5 gives a shell life of 3.2 seconds.
+            instantiatedPrg.projectileLife = range / projectileSpeed;
+            float offsetx = target.transform.position.x - lastPosition.x;
+            float offsety = target.transform.position.y - lastPosition.y;
+            float offsetz = target.transform.position.z - lastPosition.z;
+            Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
+            gunShotAudio.Play();
+
+            Vector3 n = Vector3.Normalize(predictedPos - transform.position);
+            Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
+            // The integer overload excludes 1, so i is always 0.
+            int i = UnityEngine.Random.Range(0, 1);
+            float accuracyLeftOver = 1 - accuracy;
+            float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
+            if (i == 0)
+                instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
+            else
+                instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+            instantiatedPrg.projectileSpeed = projectileSpeed;
+            instantiatedPrg.damage = damage;
+            instantiatedPrg.m_isEnemy = isEnemy;
+            instantiatedPrg.gameObject.transform.forward = instantiatedPrg.direction;
+            MuzzleFlash();
+
+            bulletsFired++;
+            if (bulletsFired >= (int)fireRate)
+            {
+                CancelInvoke("ShootGun");
+                isFiring = false;
+                bulletsFired = 0;
+            }
+        }
+        else
+        {
+            CancelInvoke("ShootGun");
+            isFiring = false;
+            bulletsFired = 0;
+        }
+
+    }
+
+}
