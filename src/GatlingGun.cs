@@ -139,7 +139,7 @@ public class GatlingGun : Weapon {
 			ejectAmin.Play();
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
-			bullet.projectileLife = range / projectileSpeed;
+			bullet.projectileLife = this.range / projectileSpeed;
 			
 			// lastPosition was just set from the same target position, so the lead offset is
 			// always zero.

@@ -144,7 +144,7 @@ public class LaserRifle : Weapon {
 			}
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;   
-			bullet.projectileLife = range / projectileSpeed;
+			bullet.projectileLife = this.range / projectileSpeed;
 			
 			float rX = target.transform.position.x - lastPosition.x;
 			// Adds the same 2 units as nudgedPosition, so the lead offset is still zero.

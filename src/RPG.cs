@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 
 /// <summary>
 /// Rocket launcher that fires a volley of (int)fireRate pooled rockets, one per ShootGun call,

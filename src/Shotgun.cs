@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 
 /// <summary>
 /// Spread shotgun: each ShootGun call fires numberOfBullets pellets with random sideways offsets.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 
 /// <summary>
 /// Throwing-star weapon that fires three stars in a line on each ShootGun call.

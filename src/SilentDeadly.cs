@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 
 /// <summary>
 /// Gas weapon; while it exists it marks the player as carrying a stealth weapon.

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Fabric;
 
 /// <summary>
 /// Tank cannon; Start fixes its stats, so the pool always holds four shells.

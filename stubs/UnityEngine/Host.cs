@@ -33,7 +33,7 @@ namespace UnityEngine
 		/// <summary>Starts afresh: an empty world at time 0, no prefabs or scenes, PlayerPrefs as last saved.</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToList()) go.destroyed = true;
+			foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); prefabs.Clear(); scenes.Clear();
 			nextFrame.Clear(); awakeQueue.Clear(); Log.Clear(); Errors.Clear();
 			buildingAsset = deferAwake = 0; pendingLevel = -1; pendingOp = null; inFrame = false;

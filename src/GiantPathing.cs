@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The frost giant's walking part.
+/// </summary>
+public class GiantPathing : EnemyPathing
+{
+}
