@@ -10,7 +10,7 @@ public static class TestKit
 	/// <summary>A new game on a new save: empty world, empty PlayerPrefs file, no singletons.</summary>
 	public static void Fresh()
 	{
-		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests.prefs");
+		PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId + ".prefs");
 		File.Delete(PlayerPrefs.path);
 		Restart();
 	}
