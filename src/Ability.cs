@@ -1,15 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the hero abilities. Activate puts the ability in use by the next hero and starts its
-/// cooldown; an ability cannot be used again while it is active or cooling down.
+/// Base of the hero abilities. Activate puts the ability in use by the next hero; UpdateCooldown
+/// starts its cooldown. An ability cannot be used again while it is active or cooling down.
 /// </summary>
 public class Ability : MonoBehaviour
 {
 	public float damage;
 	public float radius;
 	public float length;
-	// Seconds after activation (or after UpdateCooldown) before the ability can be used again.
+	// Seconds after UpdateCooldown before the ability can be used again.
 	public float cooldown = 10f;
 
 	public bool isActive;
@@ -32,13 +32,12 @@ public class Ability : MonoBehaviour
 
 	/// <summary>
 	/// Validates the activation for the subclass: the ability becomes active, used by the hero
-	/// the Combat Manager hands out next, and its cooldown starts.
+	/// the Combat Manager hands out next.
 	/// </summary>
 	public virtual void Activate ()
 	{
 		isActive = true;
 		player = GameObject.Find("Combat Manager").GetComponent<CombatManager>().getNextPlayer();
-		readyTime = Time.time + cooldown;
 	}
 
 	/// <summary>

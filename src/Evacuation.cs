@@ -530,7 +530,6 @@ public class Evacuation : MonoBehaviour {
 	{
 		yield return new WaitForEndOfFrame();
 		
-		AstarAI player = GameObject.FindGameObjectWithTag("Player").GetComponent<AstarAI>();
 		GameObject.FindGameObjectWithTag("HUDCamera").camera.enabled = true;
 		GameObject temp = GameObject.FindGameObjectWithTag("HUDCamera");
 		
@@ -716,7 +715,7 @@ public class Evacuation : MonoBehaviour {
 			GameObject postLoad = Instantiate (postMPRaid_go, Vector3.zero, Quaternion.identity) as GameObject;
 			postLoad.transform.parent = GameObject.FindGameObjectWithTag("HUDCamera").transform;	
 			postLoad.transform.localScale = Vector3.one;
-			postLoad.GetComponent<PostMPPanelManager>().SetLootValues(DMCurrencyChange, totalGold, DMCurrencyChange, totalDM, scoreChange);
+			postLoad.GetComponent<PostMPPanelManager>().SetLootValues(GoldCurrencyChange, totalGold, DMCurrencyChange, totalDM, scoreChange);
 			postLoad.GetComponent<PostMPPanelManager>().SetLootRemainingValues(remainingGold, remainingDarkMatter);
 			
 			postLoad.GetComponent<PostMPPanelManager>().DisplayEndResults(_numStars);
@@ -764,7 +763,7 @@ public class Evacuation : MonoBehaviour {
 			GameObject postLoad = Instantiate (postMPRaid_go, Vector3.zero, Quaternion.identity) as GameObject;
 			postLoad.transform.parent = GameObject.FindGameObjectWithTag("HUDCamera").transform;	
 			postLoad.transform.localScale = Vector3.one;
-			postLoad.GetComponent<PostMPPanelManager>().SetLootValues(DMCurrencyChange, totalGold, DMCurrencyChange, totalDM, scoreChange);
+			postLoad.GetComponent<PostMPPanelManager>().SetLootValues(GoldCurrencyChange, totalGold, DMCurrencyChange, totalDM, scoreChange);
 			postLoad.GetComponent<PostMPPanelManager>().SetLootRemainingValues(remainingGold, remainingDarkMatter);
 			
 			postLoad.GetComponent<PostMPPanelManager>().DisplayEndResults(_numStars);

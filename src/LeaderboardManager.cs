@@ -126,6 +126,7 @@ public class LeaderboardManager : MonoBehaviour
 			_friends.Clear();
 			_friends = friends;
 			nPage = 0;
+			nLastPage = -1;
 			DisplayPage(0);
 
 			if( _friends.Count > 0 )

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Parent of a level's objectives. Each frame it checks those not yet met or failed and shows each one
-/// met in the popout. Once every primary objective is met it opens the evacuation and starts the end,
-/// which objectives waiting for it (SurviveObj) then check.
+/// met in the popout. Once every primary objective is met (a survive objective: none of its survivors
+/// lost) it opens the evacuation and starts the end, which SurviveObj then checks.
 /// </summary>
 public class ObjectiveManager : MonoBehaviour {
 	
@@ -29,7 +29,9 @@ public class ObjectiveManager : MonoBehaviour {
 				getObjPop().AddObjectiveToShow(obj);
 				getObjPop().DisplayMissionStatus();
 			}
-			if(obj.objType == Objective.ObjectiveType.Primary && !met.Contains(obj))
+			// A survive objective can pass only once the end has started, so while none of its
+			// survivors is lost it does not hold the evacuation back.
+			if(obj.objType == Objective.ObjectiveType.Primary && !met.Contains(obj) && !(obj is SurviveObj && !obj.isFailed))
 				primaryMet = false;
 		}
 		

@@ -139,9 +139,8 @@ public class ThorHammer : Weapon
 						
 						if(playOnceBeam == true)
 						{
-							// This runs once per target inside the loop, so with three targets the
-							// timer gains three deltaTimes per frame.
-							endBeamTimer += Time.deltaTime;
+							if(j == 0)
+								endBeamTimer += Time.deltaTime;
 							
 							if(endBeamTimer >= fireTime - 0.2f)
 							{

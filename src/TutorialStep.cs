@@ -3,6 +3,7 @@ using UnityEngine;
 /// <summary>
 /// One page of the single-player tutorial and the action that moves it on.
 /// </summary>
+[System.Serializable]
 public class TutorialStep
 {
 	public enum TutorialAction

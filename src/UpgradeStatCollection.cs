@@ -399,7 +399,7 @@ public class UpgradeStatCollection : MonoBehaviour {
 				minimumTime = TimeIndex[i];
 				priorMinTimeReq = TimeGemMultiplier[i];
 			}
-			else if (localTimer < TimeIndex[i]) {
+			else if (calculatedTime <= TimeIndex[i]) {
 				maximumTime = TimeIndex[i];
 				maxTimeReq = TimeGemMultiplier[i];
 				// Setting i past the end stops the loop once the upper bracket is found.

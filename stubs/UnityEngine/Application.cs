@@ -36,6 +36,8 @@ namespace UnityEngine
 		static AsyncOperation Request(int index, bool additive, bool async)
 		{
 			if (index < 0 || index >= Host.scenes.Count) return null;
+			if (additive && Host.additive && Host.pendingLevel >= 0) { Host.moreAdditive.Add(index); return null; }
+			Host.moreAdditive.Clear();
 			Host.pendingLevel = index;
 			Host.additive = additive;
 			Host.pendingOp = async ? new AsyncOperation() : null;

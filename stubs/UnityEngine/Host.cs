@@ -26,6 +26,7 @@ namespace UnityEngine
 		internal static int buildingAsset, deferAwake;
 		internal static int pendingLevel = -1;
 		internal static AsyncOperation pendingOp;
+		internal static readonly List<int> moreAdditive = new List<int>();	// further additive loads asked for in the same frame, in order
 		internal static bool additive, inFrame;
 
 		internal class Invocation { public MonoBehaviour owner; public string method; public double at; public float repeat; }
@@ -35,7 +36,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects.ToList()) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); prefabs.Clear(); scenes.Clear();
-			nextFrame.Clear(); awakeQueue.Clear(); Log.Clear(); Errors.Clear();
+			nextFrame.Clear(); awakeQueue.Clear(); moreAdditive.Clear(); Log.Clear(); Errors.Clear();
 			buildingAsset = deferAwake = 0; pendingLevel = -1; pendingOp = null; inFrame = false;
 			Time.now = 0; Time.timeScale = 1f; Time.frameCount = 0; Time.realtimeSinceStartup = 0;
 			Application.loadedLevel = -1; Application.loadedLevelName = "";
@@ -253,6 +254,7 @@ namespace UnityEngine
 			if (op != null) { op.progress = 1f; op.isDone = true; }
 			foreach (GameObject go in ActiveObjects().ToList())
 				foreach (Component c in go.components.ToList()) Messages.Call(c, "OnLevelWasLoaded", index, true);
+			if (moreAdditive.Count > 0) { pendingLevel = moreAdditive[0]; moreAdditive.RemoveAt(0); LoadPending(); }
 		}
 
 		/// <summary>Sends OnApplicationPause(paused) to every script, as the engine does when the app is

@@ -1,6 +1,7 @@
 // Stand-in for iTween: MoveTo moves an object to a world position over time; Stop halts it.
 using System;
 using System.Collections;
+using System.Linq;
 using UnityEngine;
 
 /// Added to the moved object: after the delay it moves from where it is to the target position,
@@ -10,6 +11,7 @@ public class iTween : MonoBehaviour
 {
 	public enum EaseType { linear }
 
+	Hashtable args;
 	Vector3 from, to;
 	float time, speed, delay, elapsed;
 	bool started;
@@ -21,11 +23,15 @@ public class iTween : MonoBehaviour
 		return h;
 	}
 
-	/// A new move replaces the one the object is making.
+	/// A new move replaces the one the object is making; the same move asked again (callers repeat
+	/// it each frame) lets that one carry on.
 	public static void MoveTo (GameObject target, Hashtable args)
 	{
+		foreach (iTween old in target.GetComponents<iTween>())
+			if (old.enabled && old.args.Count == args.Count && args.Keys.Cast<object>().All(k => old.args.ContainsKey(k) && Equals(old.args[k], args[k]))) return;
 		Stop(target);
 		iTween t = target.AddComponent<iTween>();
+		t.args = args;
 		t.to = (Vector3)args["position"];
 		if (args.ContainsKey("time")) t.time = Convert.ToSingle(args["time"]);
 		if (args.ContainsKey("speed")) t.speed = Convert.ToSingle(args["speed"]);
