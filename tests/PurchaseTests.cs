@@ -80,7 +80,7 @@ public class PurchaseTests
 		hammer = ItemManager.Instance.GetWeaponByName("Thor's Hammer");
 		Assert.True(hammer.isOwned);
 		Assert.Equal(750, hammer.price);
-		Assert.Equal(new[] { 50f, 15f, 2f, 84f }, new[] { hammer.damage, hammer.range, hammer.fireRate, hammer.accuracy });
+		Assert.Equal(new[] { 50f, 15f, 20f, 84f }, new[] { hammer.damage, hammer.range, hammer.fireRate, hammer.accuracy });
 
 		ItemManager.Instance.SaveItemLevel(hammer, 15);
 		Assert.Equal(0, hammer.price);
