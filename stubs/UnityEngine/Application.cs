@@ -14,8 +14,6 @@ namespace UnityEngine
 		internal bool started;
 		public bool isDone { get; internal set; }
 		public float progress { get; internal set; }
-		public bool allowSceneActivation = true;
-		public int priority;
 	}
 
 	public static partial class Application
@@ -24,7 +22,6 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; }
 		public static int levelCount { get { return Host.scenes.Count; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isLoadingLevel { get { return Host.pendingLevel >= 0; } }
 		public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
 
 		static int Index(string name)
@@ -49,7 +46,6 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(int index) { Request(index, true, false); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Request(Index(name), false, true); }
 		public static AsyncOperation LoadLevelAsync(int index) { return Request(index, false, true); }
-		public static void Quit() { }
 	}
 
 	public static partial class Resources
@@ -74,15 +70,10 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { string v; int r; return values.TryGetValue(key, out v) && int.TryParse(v, out r) ? r : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value.ToString(); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { string v; float r; return values.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out r) ? r : defaultValue; }
-		public static void SetFloat(string key, float value) { values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string v; return values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetString(string key, string value) { values[key] = value ?? ""; }
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
-		public static void DeleteAll() { values.Clear(); }
 
 		public static void Save()
 		{

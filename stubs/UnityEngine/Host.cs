@@ -38,7 +38,7 @@ namespace UnityEngine
 			objects.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); prefabs.Clear(); scenes.Clear();
 			nextFrame.Clear(); awakeQueue.Clear(); moreAdditive.Clear(); Log.Clear(); Errors.Clear();
 			buildingAsset = deferAwake = 0; pendingLevel = -1; pendingOp = null; inFrame = false;
-			Time.now = 0; Time.timeScale = 1f; Time.frameCount = 0; Time.realtimeSinceStartup = 0;
+			Time.now = 0; Time.timeScale = 1f;
 			Application.loadedLevel = -1; Application.loadedLevelName = "";
 			Physics.Reset(); Input.axes.Clear();
 			Random.rng = new System.Random(1);
@@ -86,8 +86,6 @@ namespace UnityEngine
 			inFrame = true;
 			try
 			{
-				Time.frameCount++;
-				Time.realtimeSinceStartup += FrameTime;
 				Time.now += (double)FrameTime * Time.timeScale;
 				foreach (Action a in nextFrame.ToList()) { nextFrame.Remove(a); Try(a); }
 				foreach (Component c in Behaviours().Where(b => !b.started).ToList())
@@ -145,15 +143,6 @@ namespace UnityEngine
 			yield return go;
 			foreach (Transform c in go.transform.children.ToList())
 				foreach (GameObject g in Hierarchy(c.gameObject)) yield return g;
-		}
-		internal static Type FindType(string name)
-		{
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name);
-				if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
-			}
-			return null;
 		}
 
 		// Lifecycle: Awake and OnEnable run when a component is added to an active object, or when the
@@ -245,7 +234,6 @@ namespace UnityEngine
 				foreach (GameObject go in objects.Where(g => g.transform.parentInternal == null && !g.keep).ToList()) DestroyNow(go);
 			Application.loadedLevel = index;
 			Application.loadedLevelName = scenes[index].Key;
-			List<GameObject> before = objects.ToList();
 			deferAwake++;
 			try { scenes[index].Value(); }
 			catch (Exception e) { Exception(e); }

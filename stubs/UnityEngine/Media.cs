@@ -8,8 +8,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
 
 	public partial class AnimationClip : Object
 	{
@@ -24,12 +22,11 @@ namespace UnityEngine
 	{
 		public string name;
 		public AnimationClip clip;
-		public float time, speed = 1f, weight;
+		public float time, speed = 1f;
 		public WrapMode wrapMode;
 		public bool enabled;
 		internal bool queued;
 		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return clip.length > 0 ? time / clip.length : 0f; } set { time = value * clip.length; } }
 	}
 
 	public partial class Animation : Behaviour, IEnumerable
@@ -45,8 +42,6 @@ namespace UnityEngine
 			states.Add(new AnimationState { name = newName, clip = c, wrapMode = c.wrapMode });
 			if (clip == null) clip = c;
 		}
-		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
-		public int GetClipCount() { return states.Count; }
 		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 
@@ -55,9 +50,7 @@ namespace UnityEngine
 
 		AnimationState Default() { return clip == null ? null : states.FirstOrDefault(s => s.clip == clip) ?? this[clip.name]; }
 		public bool Play() { AnimationState s = Default(); return s != null && Play(s.name); }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
-		public bool Play(string name, PlayMode mode)
+		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) { Debug.Log("The animation state " + name + " could not be played because it couldn't be found!"); return false; }
@@ -65,10 +58,9 @@ namespace UnityEngine
 			Start(s);
 			return true;
 		}
-		static void Start(AnimationState s) { s.enabled = true; s.queued = false; s.time = 0f; s.weight = 1f; }
+		static void Start(AnimationState s) { s.enabled = true; s.queued = false; s.time = 0f; }
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void CrossFade(string name, float fadeLength, PlayMode mode) { Play(name); }
 		public void Blend(string name) { Blend(name, 1f, 0.3f); }
 		public void Blend(string name, float targetWeight) { Blend(name, targetWeight, 0.3f); }
 		public void Blend(string name, float targetWeight, float fadeLength)
@@ -76,18 +68,15 @@ namespace UnityEngine
 			AnimationState s = this[name];
 			if (s != null && !s.enabled) Start(s);
 		}
-		public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
-		public AnimationState PlayQueued(string name, QueueMode mode)
+		public AnimationState PlayQueued(string name)
 		{
 			AnimationState s = this[name];
 			if (s == null) return null;
-			if (mode == QueueMode.PlayNow || !isPlaying) Play(name); else s.queued = true;
+			if (!isPlaying) Play(name); else s.queued = true;
 			return s;
 		}
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.queued = false; s.time = 0f; } }
 		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
-		public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
-		public void Sample() { }
 
 		internal override void EngineEnable() { if (playAutomatically && clip != null) Play(); }
 		internal override void EngineDisable() { Stop(); }
@@ -113,22 +102,18 @@ namespace UnityEngine
 	{
 		public partial struct Particle { public Vector3 position, velocity; public float lifetime, startLifetime, size; public Color color; }
 
-		public float duration = 1f, startDelay, startLifetime = 1f, playbackSpeed = 1f, time;
-		public bool loop, playOnAwake = true, enableEmission = true;
-		public float emissionRate = 10f;
+		public float duration = 1f, startDelay, startLifetime = 1f, time;
+		public bool loop, playOnAwake = true;
 		bool playing, emitting;
 		float aliveUntil;
 
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing && !IsAlive(false); } }
-		public int particleCount { get { return IsAlive(false) ? Math.Max(1, (int)(emissionRate * Math.Min(time, startLifetime))) : 0; } }
 
 		IEnumerable<ParticleSystem> All(bool withChildren) { return withChildren ? gameObject.GetComponentsInChildren<ParticleSystem>() : new[] { this }; }
 		public void Play() { Play(true); }
 		public void Play(bool withChildren) { foreach (ParticleSystem p in All(withChildren)) { p.playing = p.emitting = true; p.time = -p.startDelay; } }
 		public void Stop() { Stop(true); }
 		public void Stop(bool withChildren) { foreach (ParticleSystem p in All(withChildren)) { if (p.emitting) p.aliveUntil = Time.time + p.startLifetime; p.playing = p.emitting = false; } }
-		public void Pause() { playing = false; }
 		public void Clear() { Clear(true); }
 		public void Clear(bool withChildren) { foreach (ParticleSystem p in All(withChildren)) p.aliveUntil = 0f; }
 		public bool IsAlive() { return IsAlive(true); }
@@ -136,11 +121,10 @@ namespace UnityEngine
 		{
 			return All(withChildren).Any(p => p.playing || Time.time < p.aliveUntil);
 		}
-		public void Emit(int count) { aliveUntil = Math.Max(aliveUntil, Time.time + startLifetime); }
-		/// <summary>Fills the array with the live particles, spread over the system's position.</summary>
+		/// <summary>Fills the array with the live particles, all at the system's position.</summary>
 		public int GetParticles(Particle[] particles)
 		{
-			int n = Math.Min(particles.Length, particleCount);
+			int n = IsAlive(false) ? particles.Length : 0;
 			for (int i = 0; i < n; i++) particles[i] = new Particle { position = transform.position, lifetime = startLifetime, startLifetime = startLifetime, color = Color.white, size = 1f };
 			return n;
 		}
@@ -149,7 +133,7 @@ namespace UnityEngine
 		internal override void EngineUpdate(float dt)
 		{
 			if (!playing) return;
-			time += dt * playbackSpeed;
+			time += dt;
 			if (emitting && !loop && time >= duration) { emitting = false; aliveUntil = Time.time + startLifetime; }
 			if (!emitting && Time.time >= aliveUntil && !loop) playing = false;
 		}
@@ -165,20 +149,15 @@ namespace UnityEngine
 	public partial class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f, pitch = 1f, time;
-		public bool loop, playOnAwake = true, mute;
+		public float volume = 1f, time;
+		public bool loop, playOnAwake = true;
 		float startAt = -1f;
 		bool playing;
 
 		public bool isPlaying { get { return playing && Time.time >= startAt; } }
 		public void Play() { playing = true; startAt = Time.time; time = 0f; }
 		public void PlayDelayed(float delay) { playing = true; startAt = Time.time + delay; time = 0f; }
-		public void Play(ulong delay) { Play(); }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
-		public void PlayOneShot(AudioClip c) { }
-		/// <summary>Seconds since the source last started playing (unscaled by its pitch).</summary>
-		public float startedAt { get { return startAt; } }
 
 		internal override void EngineEnable() { if (playOnAwake && clip != null) Play(); }
 		internal override void EngineDisable() { Stop(); }
@@ -186,7 +165,7 @@ namespace UnityEngine
 		{
 			if (!playing || Time.time < startAt) return;
 			time = Time.time - startAt;
-			if (!loop && (clip == null || time >= clip.length / Math.Max(pitch, 0.0001f))) playing = false;
+			if (!loop && (clip == null || time >= clip.length)) playing = false;
 		}
 	}
 
@@ -203,7 +182,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		internal override bool IsEnabled { get { return enabled; } }
 		public Material sharedMaterial;
-		public Material[] sharedMaterials { get { return new[] { sharedMaterial }; } }
 		bool instanced;
 		public Material material
 		{
@@ -225,33 +203,20 @@ namespace UnityEngine
 		internal Vector3[] points = new Vector3[2];
 		public void SetVertexCount(int count) { Array.Resize(ref points, count); }
 		public void SetPosition(int index, Vector3 position) { points[index] = position; }
-		public void SetWidth(float start, float end) { }
-		public void SetColors(Color start, Color end) { }
 		/// <summary>Host convenience: the points last set.</summary>
 		public Vector3[] positions { get { return (Vector3[])points.Clone(); } }
 	}
 
-	public enum LightType { Spot, Directional, Point }
 	public partial class Light : Behaviour
 	{
-		public float intensity = 1f, range = 10f;
-		public Color color = Color.white;
+		public float intensity = 1f;
 	}
 
 	public partial class Camera : Behaviour
 	{
-		public float fieldOfView = 60f;
 		public static Camera main { get { GameObject g = GameObject.FindGameObjectWithTag("MainCamera"); return g == null ? null : g.GetComponent<Camera>(); } }
 		public static Camera mainCamera { get { return main; } }
-		public Vector3 WorldToScreenPoint(Vector3 p) { return p; }
-		public Vector3 ScreenToWorldPoint(Vector3 p) { return p; }
-		public Vector3 WorldToViewportPoint(Vector3 p) { return p; }
-		public Vector3 ViewportToWorldPoint(Vector3 p) { return p; }
 	}
 
-	public partial class Texture : Object { public int width, height; }
-	public partial class Texture2D : Texture
-	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public partial class Texture2D : Object { }
 }

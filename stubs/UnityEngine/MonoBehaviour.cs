@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed partial class Coroutine : YieldInstruction
 	{
@@ -78,8 +77,6 @@ namespace UnityEngine
 		}
 		public void CancelInvoke() { Host.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking(string methodName) { return Host.invokes.Any(i => i.owner == this && i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public static partial class Time
@@ -89,14 +86,11 @@ namespace UnityEngine
 		public static float deltaTime { get { return Host.FrameTime * timeScale; } }
 		public static float fixedDeltaTime { get { return Host.FrameTime; } }
 		public static float timeScale = 1f;
-		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get; internal set; }
 	}
 
 	public static partial class Debug
 	{
 		public static void Log(object message) { Host.Log.Add(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { Log(message); }
 		public static void LogError(object message) { Log(message); Host.Errors.Add(message == null ? "Null" : message.ToString()); }
 	}
 }

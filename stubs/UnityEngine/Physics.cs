@@ -39,23 +39,19 @@ namespace UnityEngine
 	{
 		public Vector3 velocity, angularVelocity;
 		public bool useGravity = true, isKinematic;
-		public float mass = 1f, drag, angularDrag = 0.05f;
 
+		/// <summary>A body of mass 1: a force or acceleration acts over one physics step, an impulse or a
+		/// velocity change at once.</summary>
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode)
 		{
-			if (mode == ForceMode.Force) velocity += force / mass * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Acceleration) velocity += force * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += force / mass;
-			else velocity += force;
+			velocity += mode == ForceMode.Force || mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : force;
 		}
-		public void MovePosition(Vector3 p) { transform.position = p; }
 
 		internal void Integrate(float dt)
 		{
 			if (isKinematic) return;
 			if (useGravity) velocity += Physics.gravity * dt;
-			if (drag > 0) velocity *= Mathf.Clamp01(1f - drag * dt);
 			transform.position += velocity * dt;
 			if (angularVelocity != Vector3.zero)
 				transform.rotation = Quaternion.AngleAxis(angularVelocity.magnitude * dt * Mathf.Rad2Deg, angularVelocity) * transform.rotation;
@@ -75,10 +71,6 @@ namespace UnityEngine
 		internal Vector3 worldCenter { get { return transform.TransformPoint(center); } }
 		public virtual Bounds bounds { get { return new Bounds(worldCenter, Vector3.zero); } }
 		internal virtual float SphereRadius { get { return -1f; } }
-		public bool Raycast(Ray ray, out RaycastHit hit, float distance)
-		{
-			return Physics.RayAgainst(this, ray.origin, ray.direction, distance, out hit);
-		}
 	}
 
 	public partial class SphereCollider : Collider
@@ -100,21 +92,6 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class CapsuleCollider : Collider
-	{
-		public float radius = 0.5f, height = 2f;
-		public override Bounds bounds
-		{
-			get { Vector3 s = transform.lossyScale; return new Bounds(worldCenter, new Vector3(radius * 2f * Math.Abs(s.x), height * Math.Abs(s.y), radius * 2f * Math.Abs(s.z))); }
-		}
-	}
-
-	public partial struct Ray
-	{
-		public Vector3 origin, direction;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-	}
-
 	public static partial class Physics
 	{
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
@@ -130,7 +107,7 @@ namespace UnityEngine
 			long k = Math.Min(a, b) * 64L + Math.Max(a, b);
 			if (ignore) ignored.Add(k); else ignored.Remove(k);
 		}
-		public static bool GetIgnoreLayerCollision(int a, int b) { return ignored.Contains(Math.Min(a, b) * 64L + Math.Max(a, b)); }
+		static bool Ignored(int a, int b) { return ignored.Contains(Math.Min(a, b) * 64L + Math.Max(a, b)); }
 
 		static List<Collider> Colliders()
 		{
@@ -167,7 +144,7 @@ namespace UnityEngine
 					Collider a = all[i], b = all[j];
 					Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
 					if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
-					if (GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) || !Overlap(a, b)) continue;
+					if (Ignored(a.gameObject.layer, b.gameObject.layer) || !Overlap(a, b)) continue;
 					Tuple<Collider, Collider> pair = Tuple.Create(a, b);
 					now.Add(pair);
 					bool trigger = a.isTrigger || b.isTrigger;
@@ -224,7 +201,6 @@ namespace UnityEngine
 			}
 			return found;
 		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, DefaultRaycastLayers); }
 
 		internal static bool RayAgainst(Collider c, Vector3 o, Vector3 d, float max, out RaycastHit hit)
 		{
