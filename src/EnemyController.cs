@@ -21,7 +21,7 @@ public class EnemyController : MonoBehaviour
 	private float stunnedUntil;
 	private float minimizedUntil;
 	private Vector3 normalScale;
-	private Weapon weapon;
+	protected Weapon weapon;
 	private CombatManager cManager;
 
 	protected virtual void Awake ()
@@ -68,7 +68,7 @@ public class EnemyController : MonoBehaviour
 		if(hero != null)
 		{
 			weapon.target = hero.transform;
-			if(!weapon.IsFiring())
+			if(!weapon.IsFiring() && !weapon.m_Projectiles.Exists(p => p.activeSelf))
 				weapon.Fire();
 		}
 		else if(weapon.target != null)
@@ -106,7 +106,7 @@ public class EnemyController : MonoBehaviour
 		return best;
 	}
 
-	void StopFiring ()
+	protected virtual void StopFiring ()
 	{
 		weapon.target = null;
 		weapon.CeaseFire();

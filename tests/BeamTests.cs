@@ -176,4 +176,28 @@ public class BeamTests
 		Assert.False(eye.activeSelf || hit.activeSelf || flash.isPlaying || hitAnim.isPlaying);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void RobotMonkeyShowsItsEyeLaserOnTheHeroItAimsAtUntilItStops()
+	{
+		TestKit.Fresh();
+		new GameObject("Combat Manager").AddComponent<CombatManager>();
+		GameObject hero = new GameObject("Hero") { tag = "Player", transform = { position = new Vector3(1f, 0f, 6f) } };
+		EnemyMonkey monkey = new GameObject("Monkey").AddComponent<EnemyMonkey>();
+		GameObject eye = new GameObject("Eye"), gun = new GameObject("Gun");
+		eye.transform.parent = gun.transform.parent = monkey.transform;
+		gun.AddComponent<Weapon>().range = 10f;
+		Animation flash = Clips(eye, "ANM_MonkeyLaserMZL_L0_01");
+		monkey.eyeLaser = eye.AddComponent<EyeLaser>();
+		monkey.eyeLaser.hitEffect = Fx("Weapons/EyeHit", "ANM_MonkeyLaserHIT_L01_01");
+		Host.Run(0.1f);
+		GameObject hit = GameObject.Find("EyeHit(Clone)");
+		Assert.Equal(new Vector3(1f, 2f, 6f), hit.transform.position);
+		Assert.True(flash.IsPlaying("ANM_MonkeyLaserMZL_L0_01") && hit.GetComponentInChildren<Animation>().IsPlaying("ANM_MonkeyLaserHIT_L01_01"));
+		// Out of range: the monkey stops aiming and puts its laser away.
+		hero.transform.position = new Vector3(0f, 0f, 20f);
+		Host.Frame();
+		Assert.False(eye.activeSelf || hit.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }

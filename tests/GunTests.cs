@@ -171,6 +171,23 @@ public class GunTests
 	}
 
 	[Fact]
+	public void EnemyRpgRocketFliesToTheHero()
+	{
+		TestKit.Fresh();
+		RPG rpg = Swap<RPG>(g => { g.weaponProjectile = Shot; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.damage = 10f; g.fireRate = 1f; });
+		Object.DestroyImmediate(GameObject.Find("TestSceneWeaponFire"));
+		Player player = GameObject.Find("Hero").AddComponent<Player>();
+		Body("HeroBody", new Vector3(0f, 2f, 0f), 1f).AddComponent<TriggerHelper>().toAttach = player.gameObject;
+		rpg.transform.parent = Target.transform;
+		rpg.transform.localPosition = Vector3.zero;
+		rpg.transform.forward = Vector3.back;
+		// One rocket a volley, each flying 1.5 s to the hero: two hits in 4 s.
+		Host.Run(4f);
+		Assert.Equal(80f, player.health);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void TargetDestroyedMidBurstStopsTheBurst()
 	{
 		TestKit.Fresh();
