@@ -337,9 +337,9 @@ public class Grenade : Ability {
             if (tHelper != null)
             {
                 float distance = (location - tHelper.transform.position).magnitude;
-                // Linear falloff: full damage at the centre, zero at the edge; OverlapSphere can
-                // return colliders whose centre lies beyond radius, making scale negative.
-                float scale = 1 - distance / radius;
+                // Linear falloff: full damage at the centre, zero at the edge and beyond (OverlapSphere
+                // can return colliders whose centre lies beyond radius).
+                float scale = Mathf.Max(0, 1 - distance / radius);
 
                 tHelper.toAttach.gameObject.SendMessage("TakeGrenadeDamage", (damage * scale));
             }
@@ -347,7 +347,7 @@ public class Grenade : Ability {
             if (tank != null)
             {
                 float distance = (location - tank.transform.position).magnitude;
-                float scale = 1 - distance / radius;
+                float scale = Mathf.Max(0, 1 - distance / radius);
 
                 tank.toAttach.gameObject.SendMessage("TakeGrenadeDamage", (damage * scale));
             }
@@ -373,7 +373,7 @@ public class Grenade : Ability {
             if (enemy != null)
             {
                 float distance = (location - enemy.rootObject.transform.position).magnitude;
-                float scale = 1 - distance / radius;
+                float scale = Mathf.Max(0, 1 - distance / radius);
 
                 Enemy e = enemy.rootObject.GetComponent<Enemy>();
                 EnemyMonkey m = enemy.rootObject.GetComponent<EnemyMonkey>();
@@ -425,7 +425,7 @@ public class Grenade : Ability {
                 if (tHelper != null)
                 {
                     float distance = (location - tHelper.transform.position).magnitude;
-                    float scale = 1 - distance / radius;
+                    float scale = Mathf.Max(0, 1 - distance / radius);
 
                     tHelper.toAttach.gameObject.SendMessage("TakeGrenadeDamage", (damage * scale));
                 }

@@ -93,14 +93,14 @@ public class HeatSeekingMissile : Ability {
 
     public void ExplosionsActive()
     {
-        // The reset timer starts only when every explosion is active, including those for missiles
-        // that never fired.
+        // The reset timer starts once no missile is in flight and the first, which every cast
+        // launches, has exploded.
         for(int i = 0; i < missiles.Count; i++)
         {
-            if(!explosions[i].activeSelf)
+            if(missiles[i].activeSelf)
                 return;
         }
-        startTimer = true;
+        startTimer = explosions[0].activeSelf;
     }
 
     public void Reset()

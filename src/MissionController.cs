@@ -345,7 +345,8 @@ public class MissionController : MonoBehaviour
 			{
 				//unlock the thors hammer calibrator
 				PlayerPrefs.SetString("Weapon 0", "ThorHammer");
-				ItemManager.Instance.SaveItemLevel(ItemManager.Instance.GetWeaponByName("Thor's Hammer"), 1);
+				if(!ItemManager.Instance.GetWeaponByName("Thor's Hammer").isOwned)
+					ItemManager.Instance.SaveItemLevel(ItemManager.Instance.GetWeaponByName("Thor's Hammer"), 1);
 			}
 			
 			if(nextMission == "Level 2-1")
@@ -600,8 +601,9 @@ public class MissionController : MonoBehaviour
 				
 				Player player = (char_inst.transform.parent).GetComponent<Player>();
 				
-				// Owning any customizable raises maxHealth by 10% on the shared character item, so
-				// it compounds on every spawn: 100 becomes 110, then 121.
+				// Owning any customizable gives the spawned hero 10% more health; the shared
+				// character item gets its own value back once the hero has it.
+				float baseHealth = character.maxHealth;
 				if(customizables.Count > 0)
 				{
 					character.maxHealth = character.maxHealth * 1.1f;
@@ -615,6 +617,7 @@ public class MissionController : MonoBehaviour
 				{
 					Debug.LogError("PLAYER IS NULL");
 				}
+				character.maxHealth = baseHealth;
 				
 				Animation animation = char_inst.GetComponentInChildren<Animation>();
 				newParentNode.GetComponent<AstarAI>().anim = animation;

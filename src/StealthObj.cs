@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Stealth objective that fails as soon as combat reports attackers, unless the end trigger already
-/// marked it complete.
+/// Stealth objective that fails as soon as combat reports attackers once its start trigger has
+/// started tracking, unless the end trigger already marked it complete.
 /// </summary>
 public class StealthObj : Objective
 {
@@ -50,7 +50,7 @@ public class StealthObj : Objective
     {
         // Runs every frame but reports only once, since isFailed latches true and is never reset
         // here.
-        if (!isFailed && !c_manager.noAttackers() && !completed)
+        if (startObjTracking && !isFailed && !c_manager.noAttackers() && !completed)
         {
             isFailed = true;
             objPopout.getObjPop().AddObjectiveToShow(this);

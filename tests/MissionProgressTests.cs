@@ -136,6 +136,10 @@ public class MissionProgressTests
 		Assert.True(hammer.isOwned);
 		Assert.Equal(1, PlayerPrefs.GetInt("ThorHammer"));
 		Assert.Equal("ThorHammer", PlayerPrefs.GetString("Weapon 0"));
+		// A replay of 3-4 keeps the level the hammer was upgraded to.
+		ItemManager.Instance.SaveItemLevel(hammer, 6);
+		Play(mc, "3-4", true);
+		Assert.Equal(6, hammer.curLevel);
 
 		Play(mc, "3-7", true);
 		Assert.Equal(1, PlayerPrefs.GetInt("Greenland_Achievement"));

@@ -197,10 +197,15 @@ public class ObjectiveTests
 			Trigger<StealthEndTrigger>(stealth, new Vector3(0f, 0f, 30f));
 		});
 		Host.Load("Level 1-3");
+		// A guard who shoots before the hero reaches the start does not fail the objective.
+		Weapon gun = Child(tower, "Gun", Vector3.zero).AddComponent<Weapon>();
+		gun.target = hero.transform;
+		Host.Run(0.5f);
+		gun.target = null;
 		hero.transform.position = new Vector3(0f, 0f, 5f);
 		Host.Run(1f);
 		if (seen)
-			Child(tower, "Gun", Vector3.zero).AddComponent<Weapon>().target = hero.transform;
+			gun.target = hero.transform;
 		Host.Run(1f);
 		hero.transform.position = new Vector3(0f, 0f, 30f);
 		Host.Run(0.1f);

@@ -119,6 +119,11 @@ public class SquadSpawnTests
 		PlayerIO.Connect("check").BigDB.Load("PlayerLevel", SystemInfo.deviceUniqueIdentifier, v => record = v);
 		Host.Frame();
 		Assert.NotNull(record);
+
+		// The next start gives the 10% again, once.
+		Host.Load("Level 2-3");
+		Host.Frame();
+		Assert.Equal(132f, GameObject.Find("Player").GetComponent<Player>().health, 3);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -200,6 +200,8 @@ public class TargetedAbilityTests
 		Assert.Equal(new[] { true, false, false, false, false, false }, hsm.missiles.Select(x => x.activeSelf));
 		Host.Run(1.5f);
 		Assert.Equal(Empty, hsm.explosions[0].transform.position);
+		Host.Run(2f);
+		Assert.Equal(new Vector3(999f, 999f, 999f), hsm.explosions[0].transform.position);
 		Assert.Equal(new[] { 40f, 30f }, new[] { Hp("Boss"), Hp("Vehicle") }.Select(h => (float)Math.Round(h)));
 		Assert.Empty(Host.Errors);
 	}

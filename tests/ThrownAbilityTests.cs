@@ -164,6 +164,7 @@ public class ThrownAbilityTests
 			Hostile<Enemy>("Out", 0f, 17f);
 			Hostile<Enemy>("Boss", -3f, 7f);
 			Hostile<VehicleEnemy>("Car", 3f, 5f);
+			Hostile<Enemy>("Rim", 8.3f, 7f);
 		});
 		Grenade grenade = Spawn("Grenade_Impact:1");
 		Release(0, Point);
@@ -176,6 +177,8 @@ public class ThrownAbilityTests
 		Assert.Equal(left("Boss", 0.15f), Health("Boss"), 3);
 		Assert.Equal(60f, Health("Car"), 3);
 		Assert.Equal(100f, Health("Out"));
+		// Its body is in the blast but its root beyond the radius: no damage, and no healing.
+		Assert.Equal(100f, Health("Rim"));
 		Assert.Equal(100f, Health("Hero"));
 		Assert.Empty(Host.Errors);
 	}
