@@ -434,6 +434,7 @@ public class Evacuation : MonoBehaviour {
 		if (this.triggerOnce)
 			return;
 
+		this.triggerOnce = true;
 		GameObject mpObj = GameObject.Find("MultiplayerObj");
 		this.starsAccrued = mpObj.GetComponent<MultiplayerObj>().ReturnStarCount();
 

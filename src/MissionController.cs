@@ -774,6 +774,7 @@ public class MissionController : MonoBehaviour
 	void OnLevelWasLoaded(int level)
 	{	
 		CleanAbilities();
+		UseMultiplayerBehavior = Application.loadedLevelName == "MP Level 1";
 		
 		Debug.Log(Application.loadedLevelName);
 		

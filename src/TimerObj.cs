@@ -227,11 +227,10 @@ public class TimerObj : Objective
                 killLevel = true;
             }
         }
-        else if (isFailed && UseMultiplayerBehavior)
+        else if (isFailed && UseMultiplayerBehavior && !killLevel)
         {
 
-            // These branches repeat every frame while failed, so the messages and analytics events
-            // are sent each frame.
+            killLevel = true;
             GameObject MPQuadSpinner = GameObject.Find("MultiplayerObj");
             if (MPQuadSpinner != null)
             {

@@ -189,7 +189,8 @@ public class EvacuationTests
 	}
 
 	/// <summary>Lost with 0 stars (failed each frame, as TimerObj sends it) between equals of 10
-	/// trophies: the defender gets a victory and 16 trophies; the raider's 10 - 16 stops at 0.</summary>
+	/// trophies: the defender gets a victory and 16 trophies; the raider's 10 - 16 stops at 0. A later
+	/// 3-star win is ignored.</summary>
 	[Fact]
 	public void RaidLostWith0StarsGivesTheDefenderAVictoryAndFloorsTheRaiderAt0()
 	{
@@ -200,6 +201,7 @@ public class EvacuationTests
 			GameObject.Find("Evacuation").SendMessage("ActivateMPFail");
 			Host.Frame();
 		}
+		GameObject.Find("Evacuation").SendMessage("ActivateMPSuccess", 3);
 		Host.Run(3f);
 		DatabaseObject defender = Stored("Defender");
 		Assert.Equal(new[] { 100, 1, 26 }, new[] { "GoldCurrencyLost", "DefenseVictory", "RankedSkill" }.Select(defender.GetInt));

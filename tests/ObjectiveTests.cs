@@ -175,7 +175,7 @@ public class ObjectiveTests
 			core.GetComponent<TowerObject>().TakeDamage(1000f);
 		Host.Run(20f);
 		Assert.True(timer.isFailed);
-		Assert.Equal(expected, end.got[0]);
+		Assert.Equal(expected, Assert.Single(end.got));
 		Assert.Empty(Host.Errors);
 	}
 

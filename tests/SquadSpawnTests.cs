@@ -18,8 +18,8 @@ public class SquadSpawnTests
 			new GameObject("Part" + i).transform.parent = s.transform;
 	}
 
-	// The assets, the play screen (with the server link), eight more menus and two levels at build
-	// index 9 and 10; the game runs on the play screen.
+	// The assets, the play screen (with the server link), eight more menus, two levels at build
+	// index 9 and 10 and the raid at 11; the game runs on the play screen.
 	static MissionController Game()
 	{
 		PlayerIO.Clear();
@@ -52,7 +52,7 @@ public class SquadSpawnTests
 		Host.Scene("PlayScreen", () => new GameObject("ServerController").AddComponent<ServerController>());
 		for(int i = 1; i <= 8; i++)
 			Host.Scene("Menu " + i, () => { });
-		foreach(string l in new[] { "Level 1-1", "Level 2-3" })
+		foreach(string l in new[] { "Level 1-1", "Level 2-3", "MP Level 1" })
 			Host.Scene(l, () =>
 			{
 				new GameObject("Cutscene").transform.parent = new GameObject("Level Start").transform;
@@ -167,6 +167,25 @@ public class SquadSpawnTests
 		Host.Load("Level 1-1");
 		Host.Frame();
 		Assert.Equal(new[] { "Blackbeard,BlueLaserRifle(Clone)", "gone", "gone", "gone" }, Squad());
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>The raid's squad leaves the raider's stored record as it is; a mission's squad saves it again.</summary>
+	[Fact]
+	public void ARaidsSquadLeavesTheRaidersRecordAlone()
+	{
+		TestKit.Fresh();
+		Game();
+		DatabaseObject me = new DatabaseObject();
+		me.Set("UserName", "Raider");
+		BaseScene.Write("PlayerLevel", SystemInfo.deviceUniqueIdentifier, me);
+		Host.Load("MP Level 1");
+		Host.Frame();
+		Assert.Equal("Raider", BaseScene.Read("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetString("UserName"));
+		PlayerIO.Clear();
+		Host.Load("Level 2-3");
+		Host.Frame();
+		Assert.NotNull(BaseScene.Read("PlayerLevel", SystemInfo.deviceUniqueIdentifier));
 		Assert.Empty(Host.Errors);
 	}
 }
