@@ -115,6 +115,8 @@ public class ProductionCollection : MonoBehaviour {
 					endCondition = false;
 					StartCoroutine(TrackProduction());
 				}
+				else if(currentProductionValue >= productionCap && currentProductionValue/productionCap >= 0.005f)
+					DisplayCollectUI();	// a full collector runs no tick, which would show its button
 			}else
 			{
 				collectionHUD.gameObject.SetActive(false);	

@@ -212,6 +212,8 @@ public class ServerController : MonoBehaviour {
 				stats.PlayerCurrentXP = value.GetInt("PlayerXP");
 				stats.TMLevel = value.GetInt("TMLevel");
 			}
+			if(Application.loadedLevelName == "MP Editor")
+				GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>().UpdatePlayerInfo();
 		});
 	}
 	

@@ -508,11 +508,11 @@ public class UpgradeStatCollection : MonoBehaviour {
 			
 			if(hoursRemainning >= 1) {
 				timeRemainString += Mathf.FloorToInt(hoursRemainning) + "h ";
-				timeRemainString += Mathf.RoundToInt(minRemainning) + "m";
+				timeRemainString += Mathf.FloorToInt(minRemainning) + "m";
 			}
 			else if (minRemainning >= 1) {
 				timeRemainString += Mathf.FloorToInt(minRemainning) + "m ";
-				timeRemainString += Mathf.RoundToInt((60 * (minRemainning%1))) + "s";
+				timeRemainString += Mathf.FloorToInt((60 * (minRemainning%1))) + "s";
 			}
 		}
 		else {

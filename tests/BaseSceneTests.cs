@@ -138,6 +138,8 @@ public class BaseSceneTests
 		player.Set("isBeingAttacked", true);
 		player.Set("AttackTimeStart", DateTime.UtcNow);
 		player.Set("DefenseVictory", 2);
+		player.Set("PlayerLevel", 2);
+		player.Set("PlayerXP", 7);
 		player.Save();
 		Host.Frame();
 		TestKit.Restart();
@@ -148,12 +150,31 @@ public class BaseSceneTests
 		Assert.True(server.isShielded);
 		Assert.Contains(Host.Log, l => l.EndsWith("raids held off: 2"));
 		Assert.Null(GameObject.Find("BeingRaided(Clone)"));
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		Assert.Equal("3 7/25", hud.levelLabel.text + " " + hud.xpLabel.text);
 		Host.Run(4f);
 		Transform camera = GameObject.FindGameObjectWithTag("HUDCamera").transform;
 		Transform warning = camera.GetComponentsInChildren<Transform>().Single(t => t.name == "BeingRaided(Clone)");
 		Assert.Same(camera, warning.parent);
 		Assert.Same(camera.GetComponent<Camera>(), warning.GetComponentInChildren<UIAnchor>().uiCamera);
 		Assert.False(server.isBeingAttacked);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ReturningToTheEditorSavesTheBaseWithoutItsClearedPlaceholders()
+	{
+		TestKit.Fresh();
+		PlayerIO.Clear();
+		PlayerPrefs.SetInt("MPtutorialComplete", 1);
+		Start();
+		for(int i = 0; i < 3; i++)
+		{
+			Host.Load("PlayScreen");
+			Host.Load("MP Editor");
+			Host.Run(0.5f);
+			Assert.Equal(1, BaseScene.Read("Bases", Me).GetInt("Actors"));
+		}
 		Assert.Empty(Host.Errors);
 	}
 

@@ -145,15 +145,28 @@ public class BuildingTests
 	}
 
 	[Fact]
+	public void AFullCollectorShowsItsCollectButton()
+	{
+		Load(0, Saved("GoldMine", 1, 0, 3));
+		Host.Run(1.1f);
+		Assert.Equal(250, At<ProductionCollection>(1).currentProductionValue);
+		At<ProductionCollection>(1).transform.Find("Collect").gameObject.SendMessage("OnClick");
+		Assert.Equal(250, ItemManager.Instance.GetGold());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void AnUpgradeShowsItsTimeFreezesProductionAndOnFinishingLevelsTheBuilding()
 	{
-		// Upgrades begun 29.75 minutes ago of 120, 24.5 of 30 (less a moment, as the clock runs on), 30 s of 1, and 2 h of 30.
-		LevelObjDatabase[] upgrading = { Saved("Tower", 1, 2, 29.75 / 60), Saved("Tower", 2, 1, (1470 - 0.45) / 3600), Saved("Tower", 6, 0, 30 / 3600.0), Saved("Tower", 3, 1, 2) };
+		// Upgrades begun 29.75 minutes ago of 120, 24.5 of 30 (less a moment, as the clock runs on), 30 s of 1, and 2 h of 30;
+		// and 0.1 s ago of 30 and of 120: a part-unit left is not rounded up to a whole one.
+		LevelObjDatabase[] upgrading = { Saved("Tower", 1, 2, 29.75 / 60), Saved("Tower", 2, 1, (1470 - 0.45) / 3600), Saved("Tower", 6, 0, 30 / 3600.0), Saved("Tower", 3, 1, 2),
+			Saved("Tower", 7, 1, 0.1 / 3600), Saved("Tower", 8, 2, 0.1 / 3600) };
 		foreach(LevelObjDatabase u in upgrading)
 			u.upgrading = true;
 		Load(0, upgrading.Concat(new[] { Saved("GoldMine", 4, 0, 1), Saved("Tower", 5, 3) }).ToArray());
 		Host.Frame();
-		Assert.Equal(new[] { "1h 30m", "5m 30s", "30s" }, new[] { 1, 2, 6 }.Select(x => At<UpgradeStatCollection>(x).GetComponentInChildren<UILabel>().text));
+		Assert.Equal(new[] { "1h 30m", "5m 30s", "30s", "29m 59s", "1h 59m" }, new[] { 1, 2, 6, 7, 8 }.Select(x => At<UpgradeStatCollection>(x).GetComponentInChildren<UILabel>().text));
 		Assert.Equal(29.75f / 120f, At<UpgradeStatCollection>(1).GetComponentInChildren<UIFilledSprite>().fillAmount, 3);
 		UpgradeStatCollection finished = At<UpgradeStatCollection>(3);
 		Assert.Equal(2, finished.currentIndex);
@@ -189,7 +202,7 @@ public class BuildingTests
 		Assert.Equal(new[] { 19, 100 }, new[] { Stats.PlayerLevel, Stats.PlayerCurrentXP });
 		Host.Frame();
 		DatabaseObject saved = BaseScene.Read("Bases", SystemInfo.deviceUniqueIdentifier);
-		Assert.Equal(1, saved.GetInt(Enumerable.Range(0, 6).Select(i => "B" + i).Single(p => saved.GetFloat(p + "X") == 4) + "Level"));
+		Assert.Equal(1, saved.GetInt(Enumerable.Range(0, 8).Select(i => "B" + i).Single(p => saved.GetFloat(p + "X") == 4) + "Level"));
 		Assert.Empty(Host.Errors);
 	}
 

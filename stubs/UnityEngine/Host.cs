@@ -23,7 +23,7 @@ namespace UnityEngine
 		internal static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		static readonly List<Action> nextFrame = new List<Action>();
 		static readonly List<Component> awakeQueue = new List<Component>();
-		internal static int buildingAsset, deferAwake;
+		internal static int buildingAsset, deferAwake, frames;
 		internal static int pendingLevel = -1;
 		internal static AsyncOperation pendingOp;
 		internal static readonly List<int> moreAdditive = new List<int>();	// further additive loads asked for in the same frame, in order
@@ -87,6 +87,7 @@ namespace UnityEngine
 			try
 			{
 				Time.now += (double)FrameTime * Time.timeScale;
+				frames++;
 				foreach (Action a in nextFrame.ToList()) { nextFrame.Remove(a); Try(a); }
 				foreach (Component c in Behaviours().Where(b => !b.started).ToList())
 					if (!c.destroyed && c.gameObject.activeInHierarchy && c.IsEnabled && !c.started) { c.started = true; Messages.Call(c, "Start"); }
@@ -104,7 +105,7 @@ namespace UnityEngine
 					Messages.Call(i.owner, i.method);
 				}
 				foreach (Coroutine c in coroutines.ToList())
-					if (!c.done && !c.endOfFrame && (c.waitFor == null || c.waitFor())) c.Step();
+					if (!c.done && !c.endOfFrame && c.frame < frames && (c.waitFor == null || c.waitFor())) c.Step();
 				foreach (GameObject go in ActiveObjects().ToList())
 					foreach (Component c in go.components.ToList()) if (c.IsEnabled) c.EngineUpdate(Time.deltaTime);
 				foreach (Component c in Behaviours().Where(b => b.started).ToList()) Call(c, "LateUpdate");

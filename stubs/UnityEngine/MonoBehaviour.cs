@@ -18,12 +18,13 @@ namespace UnityEngine
 		internal string methodName;
 		internal bool done, endOfFrame;
 		internal float resumeAt;
+		internal int frame;	// the frame it last ran in: a coroutine runs at most once a frame
 		internal Func<bool> waitFor;
 
 		/// <summary>Runs the routine until its next yield; returns false once it has ended.</summary>
 		internal void Step()
 		{
-			waitFor = null; endOfFrame = false;
+			waitFor = null; endOfFrame = false; frame = Host.frames;
 			while (stack.Count > 0)
 			{
 				if (owner.destroyed || !owner.gameObject.activeInHierarchy) { done = true; return; }
