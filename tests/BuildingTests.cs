@@ -145,6 +145,26 @@ public class BuildingTests
 	}
 
 	[Fact]
+	public void ARaidOffersWhatTheRaidedCollectorsMadeSinceTheirSavedTime()
+	{
+		TestKit.Fresh();
+		PlayerIO.Clear();
+		Open(null);
+		DatabaseObject b = new DatabaseObject();
+		b.Set("Objects", 2);
+		Saved("GoldMine", 1, 0, 2).Save(b, "B0");
+		Saved("Harvester", 2, 1, 1).Save(b, "B1");
+		BaseScene.Write("Bases", "Defender", b);
+		DatabaseObject defender = new DatabaseObject();
+		defender.Set("RankedSkill", 0);
+		BaseScene.Write("PlayerLevel", "Defender", defender);
+		Host.Load("MP Level 1");
+		Host.Run(1f);
+		Assert.Equal(new[] { 200, 200 }, new[] { BaseScene.Controller.GoldCanWin, BaseScene.Controller.DMCanWin });
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void AFullCollectorShowsItsCollectButton()
 	{
 		Load(0, Saved("GoldMine", 1, 0, 3));
