@@ -68,7 +68,7 @@ public class MissionController : MonoBehaviour
 		{ 
 			if(MissionController._instance == null)
 			{ 
-				MissionController._instance = new MissionController(); 
+				MissionController._instance = GameManager.Instance.m_MissionController.GetComponent<MissionController>(); 
 			} 
 		 	return MissionController._instance; 
 		}
@@ -146,6 +146,7 @@ public class MissionController : MonoBehaviour
 		// Kept across scene loads so the squad, side arms and progress set on the select screens
 		// reach the mission scene.
 		DontDestroyOnLoad(gameObject);
+		_instance = this;
 	
 		LoadSideArms();
 		
@@ -572,7 +573,7 @@ public class MissionController : MonoBehaviour
 			{
 				// With no companions left, newParentNode keeps the previous slot's object, so a
 				// later character is spawned onto the same parent again.
-				if(companionObjects.Length > 0) 
+				if(i - 1 < companionObjects.Length) 
 					newParentNode = companionObjects[i-1];
 			}
 			

@@ -74,6 +74,7 @@ public class MissionProgressTests
 		Assert.Equal("1-1", PlayerPrefs.GetString("FurthestCompleted"));
 		Assert.Equal("Level 1-2", mc.GetNextMission());
 		Assert.Equal("Mission_2", Selected(mc));
+		Assert.Same(mc, MissionController.Instance);
 		Assert.Equal(new[] { 1, 0, 0 }, mc.GetKills());
 		Assert.Equal(new[] { 3, 25, 0, 0 }, mc.GetPickups());
 		Assert.Equal(25, ItemManager.Instance.GetGold());

@@ -19,7 +19,8 @@ public class SquadSpawnTests
 	}
 
 	// The assets, the play screen (with the server link), eight more menus, two levels at build
-	// index 9 and 10 and the raid at 11; the game runs on the play screen.
+	// index 9 and 10, the raid at 11 and a level with one companion at 12; the game runs on the
+	// play screen.
 	static MissionController Game()
 	{
 		PlayerIO.Clear();
@@ -52,12 +53,12 @@ public class SquadSpawnTests
 		Host.Scene("PlayScreen", () => new GameObject("ServerController").AddComponent<ServerController>());
 		for(int i = 1; i <= 8; i++)
 			Host.Scene("Menu " + i, () => { });
-		foreach(string l in new[] { "Level 1-1", "Level 2-3", "MP Level 1" })
+		foreach(string l in new[] { "Level 1-1", "Level 2-3", "MP Level 1", "Level 3-1" })
 			Host.Scene(l, () =>
 			{
 				new GameObject("Cutscene").transform.parent = new GameObject("Level Start").transform;
 				Slot("Player", "Player");
-				for(int i = 1; i <= 3; i++)
+				for(int i = 1; i <= (l == "Level 3-1" ? 1 : 3); i++)
 					Slot("Companion" + i, "Companions");
 				new GameObject("AbilityContainer");
 				new GameObject("Crosshairs").transform.parent = new GameObject("AbilityHandlerContainer").transform;
@@ -142,6 +143,12 @@ public class SquadSpawnTests
 		Host.Frame();
 
 		Assert.Equal(new[] { "Retro,PurpleLaserRifle(Clone)", "Retro,PurpleLaserRifle_lvl2(Clone)", "Retro,PurpleLaserRifle_lvl2(Clone)", "Retro,PurpleLaserRifle_lvl3(Clone)" }, Squad());
+
+		// A level with one companion: the later characters take its slot in turn and the last one stays.
+		Host.Load("Level 3-1");
+		Host.Frame();
+		Assert.Equal(new[] { "Retro,PurpleLaserRifle(Clone)", "Retro,PurpleLaserRifle_lvl3(Clone)", "gone", "gone" }, Squad());
+		Assert.Equal(3, GameObject.Find("Companion1").GetComponent<Player>().slotID);
 		Assert.Empty(Host.Errors);
 	}
 
