@@ -81,8 +81,9 @@ public class PickupSpawner : MonoBehaviour
         spawn_GO.transform.Find("PortalLoop").GetComponent<AudioSource>().PlayDelayed(1.044f);
 
         isSpawned = true;
-        // Only items is cleared here; quantities is cleared only when a drop sequence completes.
-        items.Clear();
+        // A drop asked for while one is running joins it: its items queue behind the ones still to
+        // drop, and the boxes start again two seconds on.
+        CancelInvoke("CreatePickupBox");
 		items.Add(ItemManager.Instance.GetMagnet());
 		quantities.Add(1);
         // First box after 2 seconds, then one per second until every item has dropped.
@@ -103,7 +104,7 @@ public class PickupSpawner : MonoBehaviour
         spawn_GO.transform.Find("PortalLoop").GetComponent<AudioSource>().PlayDelayed(1.044f);
 
         isSpawned = true;
-        items.Clear();
+        CancelInvoke("CreatePickupBox");
 		items.Add(ItemManager.Instance.GetSideArmByName("Astral Giant"));
 		quantities.Add(1);
         InvokeRepeating("CreatePickupBox", 2f, 1f);
@@ -122,7 +123,7 @@ public class PickupSpawner : MonoBehaviour
         //play loop 1.044 seconds after open is played 
         spawn_GO.transform.Find("PortalLoop").GetComponent<AudioSource>().PlayDelayed(1.044f);
         isSpawned = true;
-        items.Clear();
+        CancelInvoke("CreatePickupBox");
 		foreach(MissionItem item in purchaseItems)
 		{
 			items.Add(item);

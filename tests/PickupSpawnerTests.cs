@@ -98,4 +98,24 @@ public class PickupSpawnerTests
 		Assert.Equal(new Vector3(0f, 10000f, 0f), portal.position);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void ADropAskedForWhileAnotherIsRunningDropsAfterIt ()
+	{
+		TestKit.Fresh();
+		PickupSpawner spawner = Level();
+		MissionItem giants = ItemManager.Instance.GetSideArmByName("Astral Giant");
+		giants.quantity = 2;
+		spawner.SendMessage("SpawnStorePickup", new System.Collections.Generic.List<MissionItem> { giants });
+		Host.Run(1f);
+		spawner.SpawnMagnet();
+		Host.Run(2.04f);
+		Assert.Equal(2, GameObject.Find("Pickup_Astral Giant(Clone)").GetComponent<Pickup>().pickupValue);
+		Assert.Null(GameObject.Find("Pickup_Magnet(Clone)"));
+		Host.Run(1f);
+		Assert.Equal(1, GameObject.Find("Pickup_Magnet(Clone)").GetComponent<Pickup>().pickupValue);
+		Host.Run(3f);
+		Assert.Equal(new Vector3(0f, 10000f, 0f), Portal().position);
+		Assert.Empty(Host.Errors);
+	}
 }
