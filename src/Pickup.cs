@@ -52,7 +52,8 @@ public class Pickup : InteractiveObject
         GameObject p = GameObject.Find("Combat Manager");
         if (p != null)
         {
-            player = p.GetComponent<CombatManager>().getNextPlayer().GetComponent<AstarAI>();
+            if (p.GetComponent<CombatManager>().getNextPlayer() != null)
+                player = p.GetComponent<CombatManager>().getNextPlayer().GetComponent<AstarAI>();
             m_Combat = p.GetComponent<CombatManager>();
         }
         
@@ -79,8 +80,9 @@ public class Pickup : InteractiveObject
         {
             Vector3 x = gesture.point;
 
-            // A point of exactly zero is treated as a tap that hit nothing, so no move is issued.
-            if (x.x == 0 && x.y == 0 && x.z == 0)
+            // A point of exactly zero is treated as a tap that hit nothing, and with no hero found
+            // yet there is nobody to move, so no move is issued.
+            if ((x.x == 0 && x.y == 0 && x.z == 0) || player == null)
             {
                 return;
             }
@@ -240,8 +242,20 @@ public class Pickup : InteractiveObject
     public void ActivateResource()
     {
         m_pickupEffect.SetActive(false);
-        m_model.SetActive(true);
+        if (m_model != null)
+        {
+            m_model.SetActive(true);
+        }
+        else
+        {
+            this.transform.FindChild("Points").gameObject.SetActive(true);
+        }
         this.gameObject.SetActive(true);
+        // Renderers hidden by HideThis are shown again.
+        foreach (MeshRenderer ren in this.gameObject.GetComponentsInChildren<MeshRenderer>())
+        {
+            ren.enabled = true;
+        }
         this.gameObject.collider.enabled = true;
     }
 

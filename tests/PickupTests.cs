@@ -214,6 +214,49 @@ public class PickupTests
 	}
 
 	[Fact]
+	public void AHiddenPickupComesBackWholeWhenReused ()
+	{
+		TestKit.Fresh();
+		Level("Level 1-1");
+		Pickup gold = pickups["Gold"].GetComponent<Pickup>();
+		gold.m_model = null;
+		GameObject points = Child(gold.gameObject, "Points");
+		Walk(Hero(0), "Gold");
+		Host.Run(0.6f);
+		Assert.False(points.activeSelf);
+		// In the tutorial level the next currency pickup puts the collected gold back.
+		Walk(Hero(0), "Antimatter");
+		Assert.True(pickups["Gold"].activeSelf);
+		Assert.True(points.activeSelf);
+
+		Pickup speed = pickups["Speed"].GetComponent<Pickup>();
+		MeshRenderer mesh = speed.m_model.AddComponent<MeshRenderer>();
+		speed.HideThis();
+		Host.Run(0.6f);
+		Assert.False(speed.gameObject.activeSelf);
+		speed.ActivateResource();
+		Assert.True(speed.m_model.activeSelf);
+		Assert.True(mesh.enabled);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void APickupThatShowsUpWhileTheSquadIsDownSteersTheHeroUpAgain ()
+	{
+		TestKit.Fresh();
+		Level("Level 1-3");
+		foreach (int i in new[] { 0, 1, 2 }) Hero(i).GetComponent<Player>().health = 0f;
+		GameObject gold = (GameObject)UnityEngine.Object.Instantiate(pickups["Gold"], new Vector3(0f, 0f, 30f), Quaternion.identity);
+		Host.Run(0.2f);
+		Hero(0).GetComponent<Player>().health = 100f;
+		Host.Frame();
+		Host.Touch(gold, new Vector3(0f, 0f, 10f), 1);
+		Host.Run(11f);
+		Assert.Equal(new Vector3(0f, 0f, 10f), Hero(0).transform.position);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void AOneFingerTapMovesTheSquadAndTwoFingersMoveNobody ()
 	{
 		TestKit.Fresh();
