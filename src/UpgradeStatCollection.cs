@@ -197,7 +197,7 @@ public class UpgradeStatCollection : MonoBehaviour {
 					FinishPhase.SetActive(false);
 				}
 				else if (fxSize == FinishFXSize.Large) {
-					FinishPhase = Instantiate(Resources.Load("DynamicFX/PFB_ImportAppearS01"), gameObject.transform.position, Quaternion.identity)as GameObject;
+					FinishPhase = Instantiate(Resources.Load("DynamicFX/PFB_ImportAppearS03"), gameObject.transform.position, Quaternion.identity)as GameObject;
 					FinishPhase.SetActive(false);
 				}
 			}
