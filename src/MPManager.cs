@@ -221,7 +221,8 @@ public class MPManager : MonoBehaviour {
 		yield return new WaitForSeconds(10.0f);
 		
 		GameObject tutorial = GameObject.Find("MPTutorialManager");
-		if(tutorial != null && tutorial.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.LoadRaid){
+		if(tutorial != null && tutorial.GetComponent<MPTutorialManager>().GetCurrentStep() != null && 
+			tutorial.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.LoadRaid){
 			tutorial.GetComponent<MPTutorialManager>().NextPage();
 			
 			GameObject temp = GameObject.Find("Buildings");
@@ -280,7 +281,10 @@ public class MPManager : MonoBehaviour {
 				int tutorialCompletion = PlayerPrefs.GetInt("MPtutorialComplete");
 				
 				if(tutorialCompletion == 1 && PlayerPrefs.GetInt("BoughtNoAds") == 0)
+				{
 					ChartboostAndroid.showInterstitial(CBLocation.Menu);
+					showingAd = true;
+				}
 				server.showAd = false;
 			}
 			

@@ -208,4 +208,25 @@ public class BaseSceneTests
 		Assert.Null(GameObject.Find("MPTutorialManager"));
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void TheAdShownAtTheEditorsStartIsNotTakenForTimeAway()
+	{
+		TestKit.Fresh();
+		PlayerIO.Clear();
+		PlayerPrefs.SetInt("MPtutorialComplete", 1);
+		BaseScene.Register();
+		Host.Load("PlayScreen");
+		BaseScene.Controller.showAd = true;
+		Host.Load("MP Editor");
+		Host.Run(0.5f);
+		Assert.Equal(new[] { "showInterstitial Menu" }, ChartboostAndroid.told);
+		Host.Pause(true);
+		typeof(MPManager).GetField("_lastTimePlayed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.SetValue(UnityEngine.Object.FindObjectOfType(typeof(MPManager)), DateTime.UtcNow.AddSeconds(-45));	// the ad was watched 45 s
+		Host.Pause(false);
+		Host.Run(0.5f);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
 }
