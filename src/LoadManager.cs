@@ -52,6 +52,7 @@ public class LoadManager
 	public void ReloadMPEditor()
 	{
 		Application.LoadLevel("Blank");
+		ScenetoLoad = "Blank";
 		GameObject go = GameObject.Find("ServerController");
 		ServerController serverCon = go.GetComponent<ServerController>();
 		int bDifficulty = PlayerPrefs.GetInt("MPFirstStart");

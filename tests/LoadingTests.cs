@@ -105,6 +105,9 @@ public class LoadingTests
 		Host.Run(0.1f);
 		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Equal(7, server.goldStolen);
+		LoadManager.Instance.ReloadMPEditor();
+		Host.Run(0.1f);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 		PlayerIO.Clear();
 	}
