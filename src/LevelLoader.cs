@@ -40,7 +40,7 @@ public class LevelLoader : MonoBehaviour {
         
 		while (!m_Loading.isDone)
 		{
-            percentageLabel.text = ((int)(m_Loading.progress * 100.0f)).ToString() + "%\nLoading...";
+            percentageLabel.text = ((int)(m_Loading.progress * 100.0f)).ToString() + "%\nLoading" + szLoading;
             if ((Time.time - fTime) > 0.3f)
             {
                 szLoading += ".";

@@ -35,7 +35,7 @@ public class LoadingTests
 		LoadManager.Instance.LoadScene("Level 1-2", true);
 		Assert.NotNull(GameObject.Find("LoadingUI"));
 		Host.Frame();
-		Assert.Equal("0%\nLoading...", GameObject.Find("PercentageLabel").GetComponent<UILabel>().text);
+		Assert.Equal("0%\nLoading", GameObject.Find("PercentageLabel").GetComponent<UILabel>().text);
 		Assert.True(Music().volume < 1f);
 		Host.Run(0.04f);
 		Assert.Equal("Level 1-2", Application.loadedLevelName);
