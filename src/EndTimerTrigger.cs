@@ -19,7 +19,7 @@ public class EndTimerTrigger : MonoBehaviour
     }
 
     /// <summary>
-    /// Setting pause switches TimerObj to its delay-countdown behaviour.
+    /// Setting pause stops the TimerObj's countdown, its delay as well as the main one.
     /// </summary>
     public void Pause()
     {

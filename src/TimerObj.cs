@@ -293,13 +293,12 @@ public class TimerObj : Objective
                 }
             }
 
-            // The delay counts down only while pause is true, the reverse of the main countdown.
-            if (DelaySet > 0.0f && startTimer && pause)
+            if (DelaySet > 0.0f && startTimer && !pause)
             {
                 DelaySet -= Time.deltaTime;
             }
 
-            if (DelaySet > 0.0f && pause)
+            if (DelaySet > 0.0f && !pause)
             {
                 UpdateTimer();
             }

@@ -165,7 +165,7 @@ public class ObjectiveTests
 		});
 		Host.Load("MP Level 1");
 		Host.Run(5f);
-		Assert.Equal("0:30", TimerLabel().text);
+		Assert.Equal("0:24", TimerLabel().text);
 		Assert.False(core.GetComponent<TowerObject>().enabled);
 		Child(hero, "Gun", Vector3.zero).AddComponent<Weapon>().target = core.transform;
 		Host.Run(0.1f);
