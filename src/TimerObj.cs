@@ -100,6 +100,7 @@ public class TimerObj : Objective
         {
             // Stops a running flash so the label is not left tinted red.
             StopAllCoroutines();
+            fadeTimer = 0.0f;
             timerLabel.color = Color.white;
             cManager.GetComponent<CombatManager>().ToggleEnemies(true);
             cManager.GetComponent<CombatManager>().ToggleTowers(true);
