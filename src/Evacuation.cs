@@ -720,6 +720,8 @@ public class Evacuation : MonoBehaviour {
 			postLoad.GetComponent<PostMPPanelManager>().SetLootRemainingValues(remainingGold, remainingDarkMatter);
 			
 			postLoad.GetComponent<PostMPPanelManager>().DisplayEndResults(_numStars);
+			
+			this.displayedPost = true;
 		}
 	}
 	
@@ -760,6 +762,9 @@ public class Evacuation : MonoBehaviour {
 			
 			value2.Set ("RankedSkill", ourskill);
 			value2.Save ();
+			
+			if(this.displayedPost)
+				return;
 			
 			GameObject postLoad = Instantiate (postMPRaid_go, Vector3.zero, Quaternion.identity) as GameObject;
 			postLoad.transform.parent = GameObject.FindGameObjectWithTag("HUDCamera").transform;	

@@ -229,4 +229,23 @@ public class EvacuationTests
 		Assert.Equal(new[] { "350", "+16", "Victory" }, Panel("gold", "trophy", "result"));
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>The server answers after the 2.5 s the panel waits (frames of 3 s): one panel, with the
+	/// gold won, and the rankings are still saved.</summary>
+	[Fact]
+	public void ARaidsLateServerReplyShowsNoSecondPanel()
+	{
+		TestKit.Fresh();
+		TowerObject[] towers = Raid("Defender", 1000, 1000, 2);
+		towers[1].TakeDamage(1000f);
+		GameObject.Find("Evacuation").SendMessage("ActivateMPFail");
+		Host.Frame();
+		Time.timeScale = 150f;
+		Host.Run(0.1f);
+		Time.timeScale = 1f;
+		Assert.Single(GameObject.Find("HUD").GetComponentsInChildren<PostMPPanelManager>());
+		Assert.Equal(new[] { "300", "0", "Defeat" }, Panel("gold", "darkMatter", "result"));
+		Assert.Equal(984, Stored(SystemInfo.deviceUniqueIdentifier).GetInt("RankedSkill"));
+		Assert.Empty(Host.Errors);
+	}
 }
