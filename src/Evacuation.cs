@@ -486,7 +486,7 @@ public class Evacuation : MonoBehaviour {
 			if(temp.transform.GetChild(i).name == "ObjectivePopout" 
 				|| temp.transform.GetChild(i).name == "CommLink")
 			{
-				temp.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
+				temp.transform.GetChild(i).gameObject.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
 			}
 			else if(temp.transform.GetChild(i).name == "LetterBoxPanel")
 			{
@@ -541,7 +541,7 @@ public class Evacuation : MonoBehaviour {
 			if(temp.transform.GetChild(i).name == "ObjectivePopout" 
 				|| temp.transform.GetChild(i).name == "CommLink")
 			{
-				temp.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
+				temp.transform.GetChild(i).gameObject.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
 			}
 			else if(temp.transform.GetChild(i).name == "LetterBoxPanel")
 			{
