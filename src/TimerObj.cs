@@ -291,6 +291,7 @@ public class TimerObj : Objective
                 {
                     cManager.GetComponent<CombatManager>().ToggleEnemies(true);
                     cManager.GetComponent<CombatManager>().ToggleTowers(true);
+                    HideOpponentButton();
                 }
             }
 
