@@ -486,7 +486,7 @@ public class Evacuation : MonoBehaviour {
 			if(temp.transform.GetChild(i).name == "ObjectivePopout" 
 				|| temp.transform.GetChild(i).name == "CommLink")
 			{
-				temp.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
+				temp.transform.GetChild(i).gameObject.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
 			}
 			else if(temp.transform.GetChild(i).name == "LetterBoxPanel")
 			{
@@ -541,7 +541,7 @@ public class Evacuation : MonoBehaviour {
 			if(temp.transform.GetChild(i).name == "ObjectivePopout" 
 				|| temp.transform.GetChild(i).name == "CommLink")
 			{
-				temp.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
+				temp.transform.GetChild(i).gameObject.SendMessage("FadeOut", 3, SendMessageOptions.DontRequireReceiver);
 			}
 			else if(temp.transform.GetChild(i).name == "LetterBoxPanel")
 			{
@@ -720,6 +720,8 @@ public class Evacuation : MonoBehaviour {
 			postLoad.GetComponent<PostMPPanelManager>().SetLootRemainingValues(remainingGold, remainingDarkMatter);
 			
 			postLoad.GetComponent<PostMPPanelManager>().DisplayEndResults(_numStars);
+			
+			this.displayedPost = true;
 		}
 	}
 	
@@ -760,6 +762,9 @@ public class Evacuation : MonoBehaviour {
 			
 			value2.Set ("RankedSkill", ourskill);
 			value2.Save ();
+			
+			if(this.displayedPost)
+				return;
 			
 			GameObject postLoad = Instantiate (postMPRaid_go, Vector3.zero, Quaternion.identity) as GameObject;
 			postLoad.transform.parent = GameObject.FindGameObjectWithTag("HUDCamera").transform;	

@@ -100,6 +100,7 @@ public class TimerObj : Objective
         {
             // Stops a running flash so the label is not left tinted red.
             StopAllCoroutines();
+            fadeTimer = 0.0f;
             timerLabel.color = Color.white;
             cManager.GetComponent<CombatManager>().ToggleEnemies(true);
             cManager.GetComponent<CombatManager>().ToggleTowers(true);
@@ -290,16 +291,16 @@ public class TimerObj : Objective
                 {
                     cManager.GetComponent<CombatManager>().ToggleEnemies(true);
                     cManager.GetComponent<CombatManager>().ToggleTowers(true);
+                    HideOpponentButton();
                 }
             }
 
-            // The delay counts down only while pause is true, the reverse of the main countdown.
-            if (DelaySet > 0.0f && startTimer && pause)
+            if (DelaySet > 0.0f && startTimer && !pause)
             {
                 DelaySet -= Time.deltaTime;
             }
 
-            if (DelaySet > 0.0f && pause)
+            if (DelaySet > 0.0f && !pause)
             {
                 UpdateTimer();
             }

@@ -35,7 +35,7 @@ public class LoadingTests
 		LoadManager.Instance.LoadScene("Level 1-2", true);
 		Assert.NotNull(GameObject.Find("LoadingUI"));
 		Host.Frame();
-		Assert.Equal("0%\nLoading...", GameObject.Find("PercentageLabel").GetComponent<UILabel>().text);
+		Assert.Equal("0%\nLoading", GameObject.Find("PercentageLabel").GetComponent<UILabel>().text);
 		Assert.True(Music().volume < 1f);
 		Host.Run(0.04f);
 		Assert.Equal("Level 1-2", Application.loadedLevelName);
@@ -105,6 +105,9 @@ public class LoadingTests
 		Host.Run(0.1f);
 		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Equal(7, server.goldStolen);
+		LoadManager.Instance.ReloadMPEditor();
+		Host.Run(0.1f);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 		PlayerIO.Clear();
 	}
