@@ -111,7 +111,7 @@ public class GatlingGun : Weapon {
 				isFiring = true;
 			}
 		}
-		if(isFiring)
+		if(!isFiring)
 		{
 			bulletsFired = 0;
 		}

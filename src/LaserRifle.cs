@@ -107,7 +107,7 @@ public class LaserRifle : Weapon {
 				isFiring = true;
 			}
 		}
-		if(isFiring)
+		if(!isFiring)
 		{
 			bulletsFired = 0;
 		}

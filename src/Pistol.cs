@@ -32,7 +32,7 @@ public class Pistol : Weapon {
 			isFiring = true;
 		}
 		
-		if(isFiring)
+		if(!isFiring)
 		{
 			bulletsFired = 0;
 		}

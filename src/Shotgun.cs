@@ -101,10 +101,10 @@ public class Shotgun : Weapon
             InvokeRepeating("ShootGun", .01f, interval);
             isFiring = true;
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the shot counter while firing, so each call to Fire restarts the volley at
-            // the first group of pellets.
+            // The next volley starts at the first group of pellets; a call to Fire while one is
+            // running leaves its shot counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }

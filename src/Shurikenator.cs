@@ -86,10 +86,10 @@ public class Shurikenator : Weapon
                 isFiring = true;
             }
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the star counter while firing, so each call to Fire restarts the volley at
-            // pool index 0.
+            // The next volley starts at pool index 0; a call to Fire while one is running leaves its
+            // star counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }

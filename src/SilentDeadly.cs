@@ -96,10 +96,10 @@ public class SilentDeadly : Weapon
                 isFiring = true;
             }
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the shot counter while firing, so each call to Fire restarts the volley at
-            // pool index 0.
+            // The next volley starts at pool index 0; a call to Fire while one is running leaves its
+            // shot counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }

@@ -116,6 +116,37 @@ public class GunTests
 		Assert.Empty(Host.Errors);
 	}
 
+	/// <summary>Calls Fire every frame without asking IsFiring first; counts the pooled shots launched.</summary>
+	static int ShotsUsedFiringEveryFrame(Weapon w, float seconds)
+	{
+		HashSet<GameObject> used = new HashSet<GameObject>();
+		w.target = Target.transform;
+		for(float end = Time.time + seconds; Time.time < end; Host.Frame())
+		{
+			w.Fire();
+			used.UnionWith(w.m_Projectiles.Where(p => p.activeSelf));
+		}
+		return used.Count;
+	}
+
+	[Fact]
+	public void FiringEveryFrameStillRunsEachVolleyThroughItsPool()
+	{
+		TestKit.Fresh();
+		GatlingGun gatling = Swap<GatlingGun>(g => { g.weaponProjectile = Shot; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(10f, 40f); g.SetForPlayer(); });
+		Object.DestroyImmediate(GameObject.Find("TestSceneWeaponFire"));
+		Host.Frame();
+		Assert.Equal(4, ShotsUsedFiringEveryFrame(gatling, 2f));
+
+		TestKit.Fresh();
+		RPG rpg = Swap<RPG>(g => { g.weaponProjectile = Shot; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.fireRate = 2f; });
+		Object.DestroyImmediate(GameObject.Find("TestSceneWeaponFire"));
+		Host.Frame();
+		rpg.SetForPlayer();
+		Assert.Equal(2, ShotsUsedFiringEveryFrame(rpg, 1.5f));
+		Assert.Empty(Host.Errors);
+	}
+
 	[Fact]
 	public void ShotsExpireAfterTheirLife()
 	{
