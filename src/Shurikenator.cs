@@ -14,8 +14,8 @@ public class Shurikenator : Weapon
     protected void Start () {
         base.Start();
         int fireRateInt = (int)fireRate;
-        // Pool holds (int)fireRate stars; each call consumes three, so a fireRate that is not a
-        // multiple of three runs past the end on the last call.
+        // Pool holds (int)fireRate stars; each call takes three, and the last call of a volley
+        // takes only those left, e.g. one for a fireRate of 10.
         for (int x = 0; x < fireRateInt; x++)
         {
             GameObject instantiatedProjectile =
@@ -98,7 +98,7 @@ public class Shurikenator : Weapon
     {
         if (target != null )
         {
-            for (int x = 0; x < 3; x++)
+            for (int x = 0; x < 3 && bulletsFired < (int)fireRate; x++)
             {
                 isTrueFiring = true;
                 Vector3
@@ -154,8 +154,7 @@ public class Shurikenator : Weapon
                 bulletsFired++;
             }
 
-            // Checked after all three stars, so the counter can pass (int)fireRate before the
-            // volley stops.
+            // The loop above stops at (int)fireRate stars, so the volley stops at its count.
             if (bulletsFired >= (int)fireRate)
             {
                 CancelInvoke("ShootGun");

@@ -81,6 +81,15 @@ public class GunTests
 		Host.Run(0.7f);
 		Assert.Equal(85f, Target.health);
 		Assert.Empty(Host.Errors);
+
+		// Ten stars: three calls of three, then one of a single star.
+		TestKit.Fresh();
+		stars = Swap<Shurikenator>(g => { g.weaponProjectile = Shot; g.projectileSpeed = 20f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 100f); g.SetForPlayer(); });
+		Host.Frame();
+		GameObject.Find("TestSceneWeaponFire").SetActive(false);
+		Host.Run(3f);
+		Assert.Equal(50f, Target.health);
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]
