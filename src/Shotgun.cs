@@ -138,12 +138,11 @@ public class Shotgun : Weapon
                 prjectileAnimation.Play();
                 instantiatedPrg.isActive = true;
                 instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
-                // Random.Range(0, spread) is added only in the positive direction on x and z, so
-                // pellets lean one way rather than centring on the target; the offset is then
-                // doubled below.
-                float offsetx = target.transform.position.x - lastPosition.x + UnityEngine.Random.Range(0, spread);
+                // Each pellet is offset on x and z by up to half the spread either way, centred on
+                // the target; the offset is then doubled below.
+                float offsetx = target.transform.position.x - lastPosition.x + UnityEngine.Random.Range(-spreadRange, spreadRange);
                 float offsety = target.transform.position.y - lastPosition.y;
-                float offsetz = target.transform.position.z - lastPosition.z + UnityEngine.Random.Range(0, spread);
+                float offsetz = target.transform.position.z - lastPosition.z + UnityEngine.Random.Range(-spreadRange, spreadRange);
                 instantiatedPrg.projectileLife = range/projectileSpeed;
                 Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz)*2;
                 instantiatedPrg.m_isEnemy = isEnemy;

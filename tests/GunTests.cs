@@ -73,6 +73,15 @@ public class GunTests
 		Host.Run(0.6f);
 		Assert.Equal(85f, Target.health);
 
+		// A blast with spread spreads its pellets to both sides of the target.
+		TestKit.Fresh();
+		shotgun = Swap<Shotgun>(g => { g.weaponProjectile = Shot; g.numberOfBullets = 6; g.spread = 4f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 20f); g.SetForPlayer(); });
+		Host.Run(0.04f);
+		float[] sideways = shotgun.m_Projectiles.Where(p => p.activeSelf).Select(p => p.GetComponent<Projectiles>().direction.x).ToArray();
+		Assert.Equal(6, sideways.Length);
+		Assert.Contains(sideways, x => x < 0f);
+		Assert.Contains(sideways, x => x > 0f);
+
 		TestKit.Fresh();
 		Shurikenator stars = Swap<Shurikenator>(g => { g.weaponProjectile = Shot; g.projectileSpeed = 20f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 60f); g.SetForPlayer(); });
 		Host.Run(0.04f);
