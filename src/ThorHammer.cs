@@ -291,7 +291,8 @@ public class ThorHammer : Weapon
 			}
 		
 			// Searches a 30-unit sphere around the primary target for layers 15 and 22. Layer-15
-			// enemies that report being in a tower are skipped.
+			// enemies that report being in a tower are skipped, and so are the primary target's own
+			// colliders, which already have slot 0.
 			Collider[] foundGameobjects = Physics.OverlapSphere(((Component)target).gameObject.transform.position, 30.0f);
 			foreach(Collider c in foundGameobjects)
 			{
@@ -299,7 +300,7 @@ public class ThorHammer : Weapon
 				if(c.gameObject.layer == 15 ||
 				   c.gameObject.layer == 22)
 				{
-					if(targets.Count < 3)
+					if(targets.Count < 3 && !c.transform.IsChildOf(target))
 					{
 						if(c.gameObject.layer == 15)
 						{

@@ -134,6 +134,8 @@ public class BeamTests
 		tower.AddComponent<BoxCollider>();
 		tower.AddComponent<TowerObject>().m_MaxHealth = 20f;
 		posted.transform.parent = tower.transform;
+		// The primary target's own body on layer 15 does not take a second beam.
+		GameObject.Find("EnemyInput").layer = 15;
 		Host.Frame();
 		Test.enabled = false;
 		Assert.Equal(new[] { "Enemy", "OtherInput", "Tower" }, hammer.targets.Select(t => t.name));

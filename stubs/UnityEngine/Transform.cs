@@ -83,6 +83,7 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { Transform t = this; while (t.parentInternal != null) t = t.parentInternal; return t; } }
+		public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t.parentInternal) if (t == parent) return true; return false; }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public Transform Find(string path)
