@@ -152,8 +152,8 @@ public class GatlingGun : Weapon {
 			
 			Vector3 enemyDirection = Vector3.Normalize( targetPosition - this.transform.position);
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
-			// Random.Range with ints excludes the upper bound, so direction is always 0.
-			int direction = Random.Range(0, 1);
+			// The spread goes to one side or the other: the integer overload gives 0 or 1.
+			int direction = Random.Range(0, 2);
 			// Spread: at accuracy 0.65 the lerp factor falls in 0.65 to 1.0, blending the
 			// perpendicular into the forward direction; 1.0 gives no sideways drift.
 			float range =  1f - accuracy;
@@ -165,7 +165,7 @@ public class GatlingGun : Weapon {
 			}
 			else
 			{
-				bullet.direction = enemyDirection - Vector3.Lerp(perpDirection,  enemyDirection, accuracy + randomAccuracy);	
+				bullet.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randomAccuracy);	
 			}
 			
 			bullet.projectileSpeed = projectileSpeed;

@@ -157,8 +157,8 @@ public class LaserRifle : Weapon {
 			
 			Vector3 enemyDirection = Vector3.Normalize( targetPosition - this.transform.position);
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
-			// Upper bound is exclusive for ints, so direction is always 0.
-			int direction = Random.Range(0, 1);
+			// The spread goes to one side or the other: the integer overload gives 0 or 1.
+			int direction = Random.Range(0, 2);
 			float range =  1f - accuracy;
 			float randomAccuracy = Random.Range(0f, range);
 			
@@ -168,7 +168,7 @@ public class LaserRifle : Weapon {
 			}
 			else
 			{
-				bullet.direction = enemyDirection - Vector3.Lerp(perpDirection,  enemyDirection, accuracy + randomAccuracy);	
+				bullet.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randomAccuracy);	
 			}
 			
 			bullet.projectileSpeed = projectileSpeed;

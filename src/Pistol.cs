@@ -60,8 +60,8 @@ public class Pistol : Weapon {
 			
 			Vector3 enemyDirection = Vector3.Normalize( targetPosition - this.transform.position);
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
-			// Int Random.Range excludes 1, so the spread is always added on the same side.
-			int direction = Random.Range(0, 1);
+			// The spread goes to one side or the other: the integer overload gives 0 or 1.
+			int direction = Random.Range(0, 2);
 			float range =  1f - accuracy;
 			float randomAccuracy = Random.Range(0f, range);
 			
@@ -71,7 +71,7 @@ public class Pistol : Weapon {
 			}
 			else
 			{
-				projBullet.direction = enemyDirection - Vector3.Lerp(perpDirection,  enemyDirection, accuracy + randomAccuracy);	
+				projBullet.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randomAccuracy);	
 			}
 			
 			projBullet.projectileSpeed = projectileSpeed;

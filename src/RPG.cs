@@ -166,11 +166,11 @@ public class RPG : Weapon
             gunShotAudio.Play();
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);
             Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-            int i = UnityEngine.Random.Range(0, 1);
+            int i = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
 
-            instantiatedPrg.direction = n;
+            instantiatedPrg.direction = n + Vector3.Lerp(i == 0 ? t : -t, n, accuracy + randAccuracy);
 
             instantiatedPrg.projectileSpeed = projectileSpeed;
                 instantiatedPrg.damage = damage;

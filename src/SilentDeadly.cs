@@ -138,14 +138,14 @@ public class SilentDeadly : Weapon
             gunShotAudio.Play();
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);
             Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-            // The integer overload excludes 1, so i is always 0.
-            int i = UnityEngine.Random.Range(0, 1);
+            // The spread goes to one side or the other: the integer overload gives 0 or 1.
+            int i = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
             if (i == 0)
                 instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
             else
-                instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+                instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
             instantiatedPrg.projectileSpeed = projectileSpeed;
             instantiatedPrg.damage = damage;
             instantiatedPrg.m_isEnemy = isEnemy;
