@@ -107,6 +107,9 @@ public class GatlingGun : Weapon {
 			}
 			else
 			{
+				// The lead is measured from here, so the burst's first shot aims straight at the
+				// target.
+				lastPosition = target.position + new Vector3(0f, 2f, 0f);
 				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
 				isFiring = true;
 			}
@@ -125,7 +128,6 @@ public class GatlingGun : Weapon {
 			isTrueFiring = true;
 			Vector3 nudgedPosition =  target.transform.position;
 			nudgedPosition.y += 2f; //make room for the enemy size
-			lastPosition = nudgedPosition;
 			
 			// bulletsFired indexes the pool, so it must stay below the pool size; the check after
 			// firing resets it at (int)fireRate.
@@ -141,11 +143,11 @@ public class GatlingGun : Weapon {
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
 			bullet.projectileLife = this.range / projectileSpeed;
 			
-			// lastPosition was just set from the same target position, so the lead offset is
-			// always zero.
+			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
-			float rY = target.transform.position.y - lastPosition.y;
+			float rY = target.transform.position.y + 2f - lastPosition.y;
 			float rZ = target.transform.position.z - lastPosition.z;
+			lastPosition = nudgedPosition;
 			
 			Vector3 targetPosition = nudgedPosition + (new Vector3(rX, rY, rZ) * 2.0f);
 			gunShotAudio.Play();

@@ -103,6 +103,9 @@ public class LaserRifle : Weapon {
 				// Interval between shots in seconds, e.g. fireRate 4 fires every 0.5 seconds;
 				// fireRate 0 would divide by zero.
 				float bulletsPerSecond = (2f / fireRate);
+				// The lead is measured from here, so the burst's first shot aims straight at the
+				// target.
+				lastPosition = target.position + new Vector3(0f, 2f, 0f);
 				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
 				isFiring = true;
 			}
@@ -120,7 +123,6 @@ public class LaserRifle : Weapon {
 			isTrueFiring = true;
 			Vector3 nudgedPosition =  target.transform.position;
 			nudgedPosition.y += 2f; //make room for the enemy size
-			lastPosition = nudgedPosition;
 			
 			Projectiles bullet = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
 			bullet.gameObject.name = "LaserProj" + bulletsFired;
@@ -146,10 +148,11 @@ public class LaserRifle : Weapon {
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;   
 			bullet.projectileLife = this.range / projectileSpeed;
 			
+			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
-			// Adds the same 2 units as nudgedPosition, so the lead offset is still zero.
 			float rY = target.transform.position.y + 2f -  lastPosition.y;
 			float rZ = target.transform.position.z - lastPosition.z;
+			lastPosition = nudgedPosition;
 			
 			Vector3 targetPosition = nudgedPosition + (new Vector3(rX, rY, rZ) * 2.0f);
 			if(gunShotAudio != null)

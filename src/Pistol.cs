@@ -28,6 +28,9 @@ public class Pistol : Weapon {
 		{	
 			// Shot interval in seconds: fireRate 4 gives 0.5; fireRate 0 divides by zero.
 			float bulletsPerSecond = (2f / fireRate);
+			// The lead is measured from here, so the burst's first shot aims straight at the
+			// target.
+			lastPosition = target.position + new Vector3(0f, 2f, 0f);
 			InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
 			isFiring = true;
 		}
@@ -44,7 +47,6 @@ public class Pistol : Weapon {
 		{
 			Vector3 nudgedPosition =  target.transform.position;
 			nudgedPosition.y += 2f; //make room for the enemy size
-			lastPosition = nudgedPosition;
 			
 			GameObject bullet = Instantiate(weaponProjectile, muzzleJoint.transform.position, Quaternion.identity) as GameObject; //clone the instance
 			Projectiles projBullet = bullet.AddComponent(typeof(Projectiles)) as Projectiles; //add the projectile script
@@ -52,6 +54,7 @@ public class Pistol : Weapon {
 			float rX = nudgedPosition.x - lastPosition.x;
 			float rY = nudgedPosition.y - lastPosition.y;
 			float rZ = nudgedPosition.z - lastPosition.z;
+			lastPosition = nudgedPosition;
 			
 			Vector3 targetPosition = nudgedPosition + (new Vector3(rX, rY, rZ) * 2.0f);
 			gunShotAudio.Play();

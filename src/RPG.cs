@@ -117,6 +117,9 @@ public class RPG : Weapon
             {
                 // Fire rate 2 gives one rocket per second; 0 would divide to infinity.
                 float interval = 2.0f / fireRate;
+                // The lead is measured from here, so the volley's first rocket aims straight at the
+                // target.
+                lastPosition = target.position + new Vector3(0, 2, 0);
                 InvokeRepeating("ShootGun", .01f, interval);
                 isFiring = true;
             }
@@ -138,7 +141,6 @@ public class RPG : Weapon
             targetBody = target.transform.position;
             // Aims two units above the target's pivot to hit its body rather than its feet.
             targetBody.y += 2;
-            lastPosition = targetBody;
             //Play the fire animation
 
             Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
@@ -157,11 +159,12 @@ public class RPG : Weapon
                 instantiatedPrg.gameObject.transform.position = new Vector3(instantiatedPrg.gameObject.transform.position.x, 1.564442f, instantiatedPrg.gameObject.transform.position.z);
 
             instantiatedPrg.projectileLife = range / projectileSpeed;
-            // lastPosition was set from the same position a moment ago, so this offset is zero and
-            // predictedPos equals targetBody.
+            // The offset is how far the target moved since the last shot; the rocket leads it by
+            // twice that.
             float offsetx = target.transform.position.x - lastPosition.x;
             float offsety = (target.transform.position.y + 2) - lastPosition.y;
             float offsetz = target.transform.position.z - lastPosition.z;
+            lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);

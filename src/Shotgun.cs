@@ -98,6 +98,9 @@ public class Shotgun : Weapon
         {
             // Fire rate 2 gives one blast per second.
             float interval = 2.0f / fireRate;
+            // The lead is measured from here, so the volley's first blast aims straight at the
+            // target.
+            lastPosition = target.position;
             InvokeRepeating("ShootGun", .01f, interval);
             isFiring = true;
         }
@@ -121,7 +124,6 @@ public class Shotgun : Weapon
             MuzzleFlash();
             Vector3
             targetBody = target.transform.position;
-            lastPosition = targetBody;
             //Play the fire animation
             for (int j = 0; j < numberOfBullets; j++)
             {
@@ -152,6 +154,7 @@ public class Shotgun : Weapon
                 instantiatedPrg.gameObject.transform.forward = instantiatedPrg.direction;
 
             }
+            lastPosition = targetBody;
 
             bulletsFired++;
             if (bulletsFired >= (int)fireRate)

@@ -91,6 +91,9 @@ public class SilentDeadly : Weapon
             else
             {
                 float interval = 2.0f / fireRate;
+                // The lead is measured from here, so the volley's first shot aims straight at the
+                // target.
+                lastPosition = target.position + new Vector3(0, 2, 0);
                 // The first shot is delayed 0.1 seconds, compared with 0.01 in the other weapons.
                 InvokeRepeating("ShootGun", .1f, interval);
                 isFiring = true;
@@ -112,7 +115,6 @@ public class SilentDeadly : Weapon
             Vector3
             targetBody = target.transform.position;
             targetBody.y += 2;
-            lastPosition = targetBody;
             //Play the fire animation
 
             Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
@@ -134,6 +136,7 @@ public class SilentDeadly : Weapon
             float offsetx = target.transform.position.x - lastPosition.x;
             float offsety = (target.transform.position.y + 2) - lastPosition.y;
             float offsetz = target.transform.position.z - lastPosition.z;
+            lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);

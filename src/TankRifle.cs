@@ -74,6 +74,9 @@ public class TankRifle : Weapon
                 // With the fixed fire rate of 4, shells leave every 0.5 seconds and a full volley
                 // takes about 1.5 seconds.
                 float interval = 2.0f / fireRate;
+                // The lead is measured from here, so the volley's first shell aims straight at the
+                // target.
+                lastPosition = target.position;
                 InvokeRepeating("ShootGun", .01f, interval);
                 isFiring = true;
             }
@@ -96,7 +99,6 @@ public class TankRifle : Weapon
             // target's pivot.
             Vector3
             targetBody = target.transform.position;
-            lastPosition = targetBody;
             //Play the fire animation
 
             Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
@@ -114,6 +116,7 @@ public class TankRifle : Weapon
             float offsetx = target.transform.position.x - lastPosition.x;
             float offsety = target.transform.position.y - lastPosition.y;
             float offsetz = target.transform.position.z - lastPosition.z;
+            lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
 
