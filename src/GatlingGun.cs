@@ -107,11 +107,14 @@ public class GatlingGun : Weapon {
 			}
 			else
 			{
+				// The lead is measured from here, so the burst's first shot aims straight at the
+				// target.
+				lastPosition = target.position + new Vector3(0f, 2f, 0f);
 				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
 				isFiring = true;
 			}
 		}
-		if(isFiring)
+		if(!isFiring)
 		{
 			bulletsFired = 0;
 		}
@@ -125,7 +128,6 @@ public class GatlingGun : Weapon {
 			isTrueFiring = true;
 			Vector3 nudgedPosition =  target.transform.position;
 			nudgedPosition.y += 2f; //make room for the enemy size
-			lastPosition = nudgedPosition;
 			
 			// bulletsFired indexes the pool, so it must stay below the pool size; the check after
 			// firing resets it at (int)fireRate.
@@ -141,19 +143,19 @@ public class GatlingGun : Weapon {
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
 			bullet.projectileLife = this.range / projectileSpeed;
 			
-			// lastPosition was just set from the same target position, so the lead offset is
-			// always zero.
+			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
-			float rY = target.transform.position.y - lastPosition.y;
+			float rY = target.transform.position.y + 2f - lastPosition.y;
 			float rZ = target.transform.position.z - lastPosition.z;
+			lastPosition = nudgedPosition;
 			
 			Vector3 targetPosition = nudgedPosition + (new Vector3(rX, rY, rZ) * 2.0f);
 			gunShotAudio.Play();
 			
 			Vector3 enemyDirection = Vector3.Normalize( targetPosition - this.transform.position);
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
-			// Random.Range with ints excludes the upper bound, so direction is always 0.
-			int direction = Random.Range(0, 1);
+			// The spread goes to one side or the other: the integer overload gives 0 or 1.
+			int direction = Random.Range(0, 2);
 			// Spread: at accuracy 0.65 the lerp factor falls in 0.65 to 1.0, blending the
 			// perpendicular into the forward direction; 1.0 gives no sideways drift.
 			float range =  1f - accuracy;
@@ -165,7 +167,7 @@ public class GatlingGun : Weapon {
 			}
 			else
 			{
-				bullet.direction = enemyDirection - Vector3.Lerp(perpDirection,  enemyDirection, accuracy + randomAccuracy);	
+				bullet.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randomAccuracy);	
 			}
 			
 			bullet.projectileSpeed = projectileSpeed;

@@ -28,11 +28,14 @@ public class Pistol : Weapon {
 		{	
 			// Shot interval in seconds: fireRate 4 gives 0.5; fireRate 0 divides by zero.
 			float bulletsPerSecond = (2f / fireRate);
+			// The lead is measured from here, so the burst's first shot aims straight at the
+			// target.
+			lastPosition = target.position + new Vector3(0f, 2f, 0f);
 			InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
 			isFiring = true;
 		}
 		
-		if(isFiring)
+		if(!isFiring)
 		{
 			bulletsFired = 0;
 		}
@@ -44,7 +47,6 @@ public class Pistol : Weapon {
 		{
 			Vector3 nudgedPosition =  target.transform.position;
 			nudgedPosition.y += 2f; //make room for the enemy size
-			lastPosition = nudgedPosition;
 			
 			GameObject bullet = Instantiate(weaponProjectile, muzzleJoint.transform.position, Quaternion.identity) as GameObject; //clone the instance
 			Projectiles projBullet = bullet.AddComponent(typeof(Projectiles)) as Projectiles; //add the projectile script
@@ -52,6 +54,7 @@ public class Pistol : Weapon {
 			float rX = nudgedPosition.x - lastPosition.x;
 			float rY = nudgedPosition.y - lastPosition.y;
 			float rZ = nudgedPosition.z - lastPosition.z;
+			lastPosition = nudgedPosition;
 			
 			Vector3 targetPosition = nudgedPosition + (new Vector3(rX, rY, rZ) * 2.0f);
 			gunShotAudio.Play();
@@ -60,8 +63,8 @@ public class Pistol : Weapon {
 			
 			Vector3 enemyDirection = Vector3.Normalize( targetPosition - this.transform.position);
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
-			// Int Random.Range excludes 1, so the spread is always added on the same side.
-			int direction = Random.Range(0, 1);
+			// The spread goes to one side or the other: the integer overload gives 0 or 1.
+			int direction = Random.Range(0, 2);
 			float range =  1f - accuracy;
 			float randomAccuracy = Random.Range(0f, range);
 			
@@ -71,7 +74,7 @@ public class Pistol : Weapon {
 			}
 			else
 			{
-				projBullet.direction = enemyDirection - Vector3.Lerp(perpDirection,  enemyDirection, accuracy + randomAccuracy);	
+				projBullet.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randomAccuracy);	
 			}
 			
 			projBullet.projectileSpeed = projectileSpeed;

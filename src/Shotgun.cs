@@ -98,13 +98,16 @@ public class Shotgun : Weapon
         {
             // Fire rate 2 gives one blast per second.
             float interval = 2.0f / fireRate;
+            // The lead is measured from here, so the volley's first blast aims straight at the
+            // target.
+            lastPosition = target.position;
             InvokeRepeating("ShootGun", .01f, interval);
             isFiring = true;
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the shot counter while firing, so each call to Fire restarts the volley at
-            // the first group of pellets.
+            // The next volley starts at the first group of pellets; a call to Fire while one is
+            // running leaves its shot counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }
@@ -121,7 +124,6 @@ public class Shotgun : Weapon
             MuzzleFlash();
             Vector3
             targetBody = target.transform.position;
-            lastPosition = targetBody;
             //Play the fire animation
             for (int j = 0; j < numberOfBullets; j++)
             {
@@ -138,12 +140,11 @@ public class Shotgun : Weapon
                 prjectileAnimation.Play();
                 instantiatedPrg.isActive = true;
                 instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
-                // Random.Range(0, spread) is added only in the positive direction on x and z, so
-                // pellets lean one way rather than centring on the target; the offset is then
-                // doubled below.
-                float offsetx = target.transform.position.x - lastPosition.x + UnityEngine.Random.Range(0, spread);
+                // Each pellet is offset on x and z by up to half the spread either way, centred on
+                // the target; the offset is then doubled below.
+                float offsetx = target.transform.position.x - lastPosition.x + UnityEngine.Random.Range(-spreadRange, spreadRange);
                 float offsety = target.transform.position.y - lastPosition.y;
-                float offsetz = target.transform.position.z - lastPosition.z + UnityEngine.Random.Range(0, spread);
+                float offsetz = target.transform.position.z - lastPosition.z + UnityEngine.Random.Range(-spreadRange, spreadRange);
                 instantiatedPrg.projectileLife = range/projectileSpeed;
                 Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz)*2;
                 instantiatedPrg.m_isEnemy = isEnemy;
@@ -153,6 +154,7 @@ public class Shotgun : Weapon
                 instantiatedPrg.gameObject.transform.forward = instantiatedPrg.direction;
 
             }
+            lastPosition = targetBody;
 
             bulletsFired++;
             if (bulletsFired >= (int)fireRate)

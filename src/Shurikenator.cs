@@ -14,8 +14,8 @@ public class Shurikenator : Weapon
     protected void Start () {
         base.Start();
         int fireRateInt = (int)fireRate;
-        // Pool holds (int)fireRate stars; each call consumes three, so a fireRate that is not a
-        // multiple of three runs past the end on the last call.
+        // Pool holds (int)fireRate stars; each call takes three, and the last call of a volley
+        // takes only those left, e.g. one for a fireRate of 10.
         for (int x = 0; x < fireRateInt; x++)
         {
             GameObject instantiatedProjectile =
@@ -86,10 +86,10 @@ public class Shurikenator : Weapon
                 isFiring = true;
             }
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the star counter while firing, so each call to Fire restarts the volley at
-            // pool index 0.
+            // The next volley starts at pool index 0; a call to Fire while one is running leaves its
+            // star counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }
@@ -98,7 +98,7 @@ public class Shurikenator : Weapon
     {
         if (target != null )
         {
-            for (int x = 0; x < 3; x++)
+            for (int x = 0; x < 3 && bulletsFired < (int)fireRate; x++)
             {
                 isTrueFiring = true;
                 Vector3
@@ -134,9 +134,8 @@ public class Shurikenator : Weapon
                 gunShotAudio.Play();
                 Vector3 n = Vector3.Normalize(predictedPos - transform.position);
                 Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-                // Random.Range with integers excludes the upper bound, so i is always 0 and the
-                // else branch never runs.
-                int i = UnityEngine.Random.Range(0, 1);
+                // The spread goes to one side or the other: the integer overload gives 0 or 1.
+                int i = UnityEngine.Random.Range(0, 2);
                 float accuracyLeftOver = 1 - accuracy;
                 float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
                 // Lerp weight accuracy + randAccuracy ranges from accuracy to 1; at 1 this gives n
@@ -144,7 +143,7 @@ public class Shurikenator : Weapon
                 if (i == 0)
                     instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
                 else
-                    instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+                    instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
 
                 instantiatedPrg.projectileSpeed = projectileSpeed;
                 instantiatedPrg.damage = damage;
@@ -154,8 +153,7 @@ public class Shurikenator : Weapon
                 bulletsFired++;
             }
 
-            // Checked after all three stars, so the counter can pass (int)fireRate before the
-            // volley stops.
+            // The loop above stops at (int)fireRate stars, so the volley stops at its count.
             if (bulletsFired >= (int)fireRate)
             {
                 CancelInvoke("ShootGun");

@@ -91,15 +91,18 @@ public class SilentDeadly : Weapon
             else
             {
                 float interval = 2.0f / fireRate;
+                // The lead is measured from here, so the volley's first shot aims straight at the
+                // target.
+                lastPosition = target.position + new Vector3(0, 2, 0);
                 // The first shot is delayed 0.1 seconds, compared with 0.01 in the other weapons.
                 InvokeRepeating("ShootGun", .1f, interval);
                 isFiring = true;
             }
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the shot counter while firing, so each call to Fire restarts the volley at
-            // pool index 0.
+            // The next volley starts at pool index 0; a call to Fire while one is running leaves its
+            // shot counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }
@@ -112,7 +115,6 @@ public class SilentDeadly : Weapon
             Vector3
             targetBody = target.transform.position;
             targetBody.y += 2;
-            lastPosition = targetBody;
             //Play the fire animation
 
             Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
@@ -134,18 +136,19 @@ public class SilentDeadly : Weapon
             float offsetx = target.transform.position.x - lastPosition.x;
             float offsety = (target.transform.position.y + 2) - lastPosition.y;
             float offsetz = target.transform.position.z - lastPosition.z;
+            lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);
             Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-            // The integer overload excludes 1, so i is always 0.
-            int i = UnityEngine.Random.Range(0, 1);
+            // The spread goes to one side or the other: the integer overload gives 0 or 1.
+            int i = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
             if (i == 0)
                 instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
             else
-                instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+                instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
             instantiatedPrg.projectileSpeed = projectileSpeed;
             instantiatedPrg.damage = damage;
             instantiatedPrg.m_isEnemy = isEnemy;

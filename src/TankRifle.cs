@@ -74,14 +74,17 @@ public class TankRifle : Weapon
                 // With the fixed fire rate of 4, shells leave every 0.5 seconds and a full volley
                 // takes about 1.5 seconds.
                 float interval = 2.0f / fireRate;
+                // The lead is measured from here, so the volley's first shell aims straight at the
+                // target.
+                lastPosition = target.position;
                 InvokeRepeating("ShootGun", .01f, interval);
                 isFiring = true;
             }
         }
-        if (isFiring)
+        if (!isFiring)
         {
-            // Resets the shot counter while firing, so each call to Fire restarts the volley at
-            // pool index 0.
+            // The next volley starts at pool index 0; a call to Fire while one is running leaves its
+            // shot counter alone, so that volley still ends at its count.
             bulletsFired = 0;
         }
     }
@@ -96,7 +99,6 @@ public class TankRifle : Weapon
             // target's pivot.
             Vector3
             targetBody = target.transform.position;
-            lastPosition = targetBody;
             //Play the fire animation
 
             Projectiles instantiatedPrg = m_Projectiles[bulletsFired].GetComponent<Projectiles>();
@@ -114,19 +116,20 @@ public class TankRifle : Weapon
             float offsetx = target.transform.position.x - lastPosition.x;
             float offsety = target.transform.position.y - lastPosition.y;
             float offsetz = target.transform.position.z - lastPosition.z;
+            lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
 
             Vector3 n = Vector3.Normalize(predictedPos - transform.position);
             Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-            // The integer overload excludes 1, so i is always 0.
-            int i = UnityEngine.Random.Range(0, 1);
+            // The spread goes to one side or the other: the integer overload gives 0 or 1.
+            int i = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
             if (i == 0)
                 instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
             else
-                instantiatedPrg.direction = n - Vector3.Lerp(t, n, accuracy + randAccuracy);
+                instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
             instantiatedPrg.projectileSpeed = projectileSpeed;
             instantiatedPrg.damage = damage;
             instantiatedPrg.m_isEnemy = isEnemy;

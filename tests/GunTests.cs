@@ -73,6 +73,15 @@ public class GunTests
 		Host.Run(0.6f);
 		Assert.Equal(85f, Target.health);
 
+		// A blast with spread spreads its pellets to both sides of the target.
+		TestKit.Fresh();
+		shotgun = Swap<Shotgun>(g => { g.weaponProjectile = Shot; g.numberOfBullets = 6; g.spread = 4f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 20f); g.SetForPlayer(); });
+		Host.Run(0.04f);
+		float[] sideways = shotgun.m_Projectiles.Where(p => p.activeSelf).Select(p => p.GetComponent<Projectiles>().direction.x).ToArray();
+		Assert.Equal(6, sideways.Length);
+		Assert.Contains(sideways, x => x < 0f);
+		Assert.Contains(sideways, x => x > 0f);
+
 		TestKit.Fresh();
 		Shurikenator stars = Swap<Shurikenator>(g => { g.weaponProjectile = Shot; g.projectileSpeed = 20f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 60f); g.SetForPlayer(); });
 		Host.Run(0.04f);
@@ -80,6 +89,15 @@ public class GunTests
 		Assert.Equal(3, stars.m_Projectiles.Count(p => p.activeSelf));
 		Host.Run(0.7f);
 		Assert.Equal(85f, Target.health);
+		Assert.Empty(Host.Errors);
+
+		// Ten stars: three calls of three, then one of a single star.
+		TestKit.Fresh();
+		stars = Swap<Shurikenator>(g => { g.weaponProjectile = Shot; g.projectileSpeed = 20f; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(5f, 100f); g.SetForPlayer(); });
+		Host.Frame();
+		GameObject.Find("TestSceneWeaponFire").SetActive(false);
+		Host.Run(3f);
+		Assert.Equal(50f, Target.health);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -113,6 +131,37 @@ public class GunTests
 		Host.Run(4f);
 		Assert.Equal(50f, Target.health);
 		Assert.Null(GameObject.Find("Solid(Clone)"));
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>Calls Fire every frame without asking IsFiring first; counts the pooled shots launched.</summary>
+	static int ShotsUsedFiringEveryFrame(Weapon w, float seconds)
+	{
+		HashSet<GameObject> used = new HashSet<GameObject>();
+		w.target = Target.transform;
+		for(float end = Time.time + seconds; Time.time < end; Host.Frame())
+		{
+			w.Fire();
+			used.UnionWith(w.m_Projectiles.Where(p => p.activeSelf));
+		}
+		return used.Count;
+	}
+
+	[Fact]
+	public void FiringEveryFrameStillRunsEachVolleyThroughItsPool()
+	{
+		TestKit.Fresh();
+		GatlingGun gatling = Swap<GatlingGun>(g => { g.weaponProjectile = Shot; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.weaponInfo = Stats(10f, 40f); g.SetForPlayer(); });
+		Object.DestroyImmediate(GameObject.Find("TestSceneWeaponFire"));
+		Host.Frame();
+		Assert.Equal(4, ShotsUsedFiringEveryFrame(gatling, 2f));
+
+		TestKit.Fresh();
+		RPG rpg = Swap<RPG>(g => { g.weaponProjectile = Shot; g.gunShotAudio = g.gameObject.AddComponent<AudioSource>(); g.fireRate = 2f; });
+		Object.DestroyImmediate(GameObject.Find("TestSceneWeaponFire"));
+		Host.Frame();
+		rpg.SetForPlayer();
+		Assert.Equal(2, ShotsUsedFiringEveryFrame(rpg, 1.5f));
 		Assert.Empty(Host.Errors);
 	}
 
