@@ -45,10 +45,11 @@ public class Gravitizer : Ability
 	void OnTriggerEnter(Collider touching)
 	{
 		//This prevents the gravitizer explosion collider from exploding the gravitizer in mid air
-		if(touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
+		if(isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
 		{
 			Explode();
-			UpdateCooldown();
+			if(!isEnemy)
+				UpdateCooldown();
 		}
 
 	}

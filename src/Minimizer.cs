@@ -35,11 +35,12 @@ public class Minimizer : Ability {
     //Trigger for impact
     void OnTriggerEnter(Collider touching)
     {
-        // Anything except layers 19 and 16 sets it off, including while it is still idle.
-        if (touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
+        // Once thrown, anything except layers 19 and 16 sets it off.
+        if (isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
         {
             Explode();
-            UpdateCooldown();
+            if (!isEnemy)
+                UpdateCooldown();
         }
     }
 

@@ -32,10 +32,11 @@ public class Rocket : Ability {
 	void OnTriggerEnter(Collider touching)
 	{
 		// if the grenade hits the collider, block the collision and explode
-		if(touching.gameObject.layer != 19 && touching.gameObject.layer != 16 && touching.gameObject.layer != 14)
+		if(isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16 && touching.gameObject.layer != 14)
 		{
 			Explode();
-			UpdateCooldown();
+			if(!isEnemy)
+				UpdateCooldown();
 		}
 			
 	}

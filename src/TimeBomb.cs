@@ -38,10 +38,11 @@ public class TimeBomb : Ability {
 	void OnTriggerEnter(Collider touching)
 	{
 		// if the grenade hits the collider, block the collision and explode
-		if(touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
+		if(isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
 		{
 			Explode();
-			UpdateCooldown();
+			if(!isEnemy)
+				UpdateCooldown();
 		}
 			
 	}

@@ -31,6 +31,30 @@ public class ThrownAbilityTests
 		return grenade;
 	}
 
+	// Gravitizer, Minimizer, Rocket or TimeBomb, built like the grenade; the explosion's Animator
+	// holds the clips each of them plays, 1 s each.
+	static void Bomb (GameObject g, string kind)
+	{
+		g.layer = 19;
+		g.AddComponent<SphereCollider>().isTrigger = true;
+		Ability a = (Ability)g.AddComponent(kind);
+		a.audioEffect = g.AddComponent<AudioSource>();
+		Rigidbody body = g.AddComponent<Rigidbody>();
+		GameObject mesh = Child(g, "Mesh"), fx = Host.Prefab("FX/BombExpl", p =>
+		{
+			Animation anim = Child(Child(p, "MODifyer"), "Animator").AddComponent<Animation>();
+			foreach(string clip in new[] { "ANM_GravitizerHIT_Start_L01_01", "ANM_GravitizerHIT_Loop_L01_01", "ANM_GravitizerHIT_End_L01_01", "ANM_MinimizerIMP_L01_03", "ANM_TimeBombExplosion01" })
+				anim.AddClip(new AnimationClip(clip, 1f), clip);
+		});
+		switch(a)
+		{
+			case Gravitizer x: x.gravitizerMesh = mesh; x.explosion = fx; x.rBody = body; x.m_HitLoop = x.m_FireAudio = g.AddComponent<AudioSource>(); break;
+			case Minimizer x: x.minimizerMesh = mesh; x.explosion = fx; x.rBody = body; break;
+			case Rocket x: x.RocketMesh = mesh; x.explosion = fx; x.rBody = body; x.RocketAnim = mesh.AddComponent<Animation>(); x.RocketFire = a.audioEffect; break;
+			case TimeBomb x: x.bombMesh = mesh; x.explosion = fx; x.rBody = body; break;
+		}
+	}
+
 	// Ground (layer 8, top at y 0), the hero at the origin with its hit collider, the camera, the
 	// HUD containers and the Mission Controller; build adds the rest.
 	static void Level (Action build)
@@ -250,5 +274,42 @@ public class ThrownAbilityTests
 		Assert.Equal(100f, Health("Mate"));
 		Assert.True(grenade.IsReady());
 		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void GravitizerMinimizerRocketAndTimeBombGoOffOnceAThrowAndNeverIdle ()
+	{
+		foreach(string kind in new[] { "Gravitizer", "Minimizer", "Rocket", "TimeBomb" })
+		{
+			TestKit.Fresh();
+			Level(() => Hostile<Enemy>("Walker", 0f, 40f));
+			Host.Prefab("Abilities/" + kind, g => Bomb(g, kind));
+			MissionController mission = GameObject.Find("MissionController").GetComponent<MissionController>();
+			mission.abilities.Add(new AbilityItem { prefabName = kind, damage = 5f, radius = 8f, length = 1f });
+			mission.SpawnAbilities();
+			Host.Frame();
+			Ability ability = Handler(0).ability.GetComponent<Ability>();
+			Transform walker = GameObject.Find("Walker").transform;
+
+			// An enemy walks through the idle ability in its container.
+			walker.position = ability.transform.position;
+			Host.Run(0.1f);
+			walker.position = new Vector3(0f, 0f, 40f);
+			Assert.True(ability.IsReady(), kind);
+
+			// Thrown, it goes off on the ground; the enemy then walks into it while it explodes.
+			Release(0, Point);
+			for(int i = 0; i < 100 && ability.isActive; i++)
+				Host.Frame();
+			Assert.False(ability.isActive, kind);
+			float blast = Time.time;
+			Host.Run(0.5f);
+			walker.position = ability.transform.position;
+			Host.Run(0.2f);
+			walker.position = new Vector3(0f, 0f, 40f);
+			Host.Run(blast + 10.2f - Time.time);
+			Assert.True(ability.IsReady(), kind);
+			Assert.Empty(Host.Errors);
+		}
 	}
 }
