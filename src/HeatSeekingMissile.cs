@@ -10,7 +10,7 @@ public class HeatSeekingMissile : Ability {
     public List<GameObject> missiles = null;
     public List<GameObject> explosions = null;
 
-    private List<GameObject> targets = null;
+    private List<GameObject> targets = new List<GameObject>();
     public int missileCount = 0;
 
     private CombatManager cManager = null;
@@ -32,8 +32,6 @@ public class HeatSeekingMissile : Ability {
         explosions.Clear();
         explosions.TrimExcess();
 
-        for (int i = 0; i < targets.Count; i++)
-            Destroy(targets[i]);
         targets.Clear();
         targets.TrimExcess();
     }
@@ -43,7 +41,10 @@ public class HeatSeekingMissile : Ability {
         // missiles and explosions are paired by index, so both lists must be non-empty and the
         // same length.
         if(missiles.Count <= 0 || explosions.Count <= 0 || missiles.Count != explosions.Count)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         base.Start();
         noTargetObj = transform.GetChild(0).gameObject;
@@ -94,11 +95,15 @@ public class HeatSeekingMissile : Ability {
     public void ExplosionsActive()
     {
         // The reset timer starts once no missile is in flight and the first, which every cast
-        // launches, has exploded.
+        // launches, has exploded; a new cast stops and clears it.
         for(int i = 0; i < missiles.Count; i++)
         {
             if(missiles[i].activeSelf)
+            {
+                startTimer = false;
+                explosionTimer = 0.0f;
                 return;
+            }
         }
         startTimer = explosions[0].activeSelf;
     }

@@ -203,6 +203,19 @@ public class TargetedAbilityTests
 		Host.Run(2f);
 		Assert.Equal(new Vector3(999f, 999f, 999f), hsm.explosions[0].transform.position);
 		Assert.Equal(new[] { 40f, 30f }, new[] { Hp("Boss"), Hp("Vehicle") }.Select(h => (float)Math.Round(h)));
+
+		// Cast again before the last cast is parked: this volley still lands.
+		Release(Empty);
+		Host.Run(2.6f);
+		Release(P);
+		Host.Run(1.5f);
+		Assert.Equal(new[] { 0f, 0f }, new[] { Hp("Boss"), Hp("Vehicle") });
+
+		// The ability goes away while a cast is under way: the foe it aimed at stays.
+		Release(P + Vector3.forward * 40f);
+		UnityEngine.Object.Destroy(hsm.gameObject);
+		Host.Run(0.1f);
+		Assert.NotNull(GameObject.Find("FarBody"));
 		Assert.Empty(Host.Errors);
 	}
 }
