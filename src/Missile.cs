@@ -26,20 +26,19 @@ public class Missile : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(mContact.collided)
+		if(mContact.collided && target != null)
 		{		
 			iTween.Stop(gameObject);
-			// The collision check runs before the null-target check, so target must still exist
-			// whenever contact is flagged.
+			// A contact after the target is gone is left to the null-target check below.
 			AreaDamageEnemies(target.transform.position, 1f, parentManager.damage);
 			// Cleared so one contact deals damage only once.
 			mContact.collided = false;
 			parentManager.Exploded(gameObject, target.transform.position);
 		}
 		
-		// Switches to the end animation once the missile is farther than half the starting
-		// distance. With a starting distance of 20, that happens past 10 units.
-		if(seek && Vector3.Distance(transform.position, target.transform.position) > (distance / 2))
+		// Switches to the end animation once the missile is within half the starting distance.
+		// With a starting distance of 20, that happens inside 10 units.
+		if(seek && target != null && Vector3.Distance(transform.position, target.transform.position) < (distance / 2))
 		{
 			anim.Blend("ANM_HSMissilePRJ_End_S01");
 			seek = false;
@@ -47,6 +46,8 @@ public class Missile : MonoBehaviour {
 		
 		if(target == null)
 		{
+			// A contact flagged after the target was lost is spent here too.
+			mContact.collided = false;
 			parentManager.Exploded(gameObject, transform.position);
 		}
 	}
