@@ -58,10 +58,11 @@ public class Grenade : Ability {
     {
         // Only layer 8 triggers an impact detonation; the checks against 19 and 16 can never fail
         // once the layer is 8.
-        if (explodeOnImpact && touching.gameObject.layer == 8 && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
+        if (isActive && explodeOnImpact && touching.gameObject.layer == 8 && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
         {
             Explode();
-            UpdateCooldown();
+            if (!isEnemy)
+                UpdateCooldown();
         }
     }
 
@@ -190,6 +191,7 @@ public class Grenade : Ability {
         //Activate the Ability
         transform.parent = null;
         grenadeMesh.SetActive(true);
+        collider.enabled = true;
         rBody.useGravity = true;
         // Enemy throws use a fixed arc modifier of 15 instead of arcModifier.
         rBody.velocity = EnemyGrenadeVelocity(target.transform.position, 15);
