@@ -118,6 +118,7 @@ public class Gravitizer : Ability
 		AreaDamageEnemies(mTrans.position, explosionRadius, damage);
 		ResetRigidbody();
 		gravitizerMesh.SetActive(false);
+		fusionexpl.SetActive(true);
 		fusionexpl.transform.position = mTrans.position;
 		// Unparenting keeps the explosion at the detonation point while the grenade itself resets.
 		fusionexpl.transform.parent = null;
@@ -132,6 +133,7 @@ public class Gravitizer : Ability
 		
 		isActive = false;
 		isReset = false;
+		m_BHit = true;
 
 		//Call this coroutine until the grenade resets
 		StartCoroutine(WaitForExplosionEnd());
@@ -143,8 +145,6 @@ public class Gravitizer : Ability
 	/// </summary>
 	override public void Activate()
 	{
-		fusionexpl.SetActive(true);
-
 		base.Activate();
 
 		//Elevate the grenade somewhat off the player's position
@@ -273,12 +273,12 @@ public class Gravitizer : Ability
 
 			if (ei != null)
 			{
-				// Distance is measured to the enemy root, which can lie outside the sphere, making
-				// mod negative.
+				// Distance is measured to the enemy root, which can lie outside the sphere; mod
+				// stays at 0 there.
 				float distance = (location - ei.rootObject.transform.position).magnitude;
 				// Falloff is linear: at distance 3 in radius 12, mod = 0.75, so damage 5 sends
 				// 3.75.
-				float mod = 1 - (distance / radius);
+				float mod = Mathf.Max(0, 1 - (distance / radius));
 				// Each overlapping collider that has EnemyInput sends its own message.
 				ei.rootObject.SendMessage("Gravitate", damage * mod);
 			}  

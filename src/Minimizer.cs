@@ -96,6 +96,7 @@ public class Minimizer : Ability {
         ResetRigidbody();
 
         minimizerMesh.SetActive(false);
+        fusionexpl.SetActive(true);
         fusionexpl.transform.position = transform.position;
         // Detached so the effect stays where the bomb exploded.
         fusionexpl.transform.parent = null;
@@ -122,9 +123,6 @@ public class Minimizer : Ability {
 
     public override void Activate()
     {
-        // Enabled at throw time so the explosion animation can play when it goes off.
-        fusionexpl.SetActive(true);
-
         base.Activate();
 
 
@@ -196,7 +194,7 @@ public class Minimizer : Ability {
                 //Hit controlled enemies
                 float distance = (location - enemy.rootObject.transform.position).magnitude;
                 // Shrink falls off linearly with distance: 5 at the centre, 2.5 at 6 units.
-                float scale = 1 - distance / radius;
+                float scale = Mathf.Max(0, 1 - distance / radius);
                 enemy.rootObject.SendMessage("Minimize", (damage * scale));
             }
         }

@@ -90,6 +90,7 @@ public class Rocket : Ability {
 		ResetRigidbody();
 		RocketMesh.SetActive(false);
 		
+		fusionexpl.SetActive(true);
 		fusionexpl.transform.position = transform.position;
 		// Detached so the explosion stays in place while the rocket is reset.
 		fusionexpl.transform.parent = null;
@@ -112,7 +113,6 @@ public class Rocket : Ability {
 	
 	public override void Activate()
 	{
-		fusionexpl.SetActive(true);
 		base.Activate();
 		
 		transform.position = player.transform.position + new Vector3(0,3.0f,0);

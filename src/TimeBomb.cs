@@ -103,6 +103,7 @@ public class TimeBomb : Ability {
 		ResetRigidbody();
 		bombMesh.SetActive(false);
 		
+		fusionexpl.SetActive(true);
 		fusionexpl.transform.position = transform.position;
 		
 		// WHY WOULD IT EVEN GO BELOW WHAT THE FUCK MAN
@@ -141,8 +142,6 @@ public class TimeBomb : Ability {
 	/// </summary>
 	public void EnemyActivate(GameObject target)
 	{
-		fusionexpl.SetActive(true);
-		
 		transform.position = _enemy.transform.position + new Vector3(0,3.0f,0);
 		
 		bombMesh.SetActive(true);
@@ -157,7 +156,6 @@ public class TimeBomb : Ability {
 	
 	public override void Activate()
 	{
-		fusionexpl.SetActive(true);
 		base.Activate();
 		
 		transform.position = player.transform.position + new Vector3(0,3.0f,0);
@@ -226,7 +224,7 @@ public class TimeBomb : Ability {
 			if(tHelper != null)
 			{
 				float distance = (location - tHelper.transform.position).magnitude;
-				float ratio = 1.0f - (distance / radius);
+				float ratio = Mathf.Max(0, 1.0f - (distance / radius));
 
 				
 				tHelper.toAttach.gameObject.SendMessage("TimeBombed", damage*ratio);	
@@ -245,9 +243,9 @@ public class TimeBomb : Ability {
 			{
 				float distance = (location - enemyE.rootObject.transform.position).magnitude;
 				// Damage falls off linearly. An enemy 5 units away with a radius of 10 gets ratio
-				// 0.5, so damage 5 becomes 2.5. The distance is measured to the root object, so
-				// the ratio can go negative.
-				float ratio = 1.0f - (distance / radius);
+				// 0.5, so damage 5 becomes 2.5. The distance is measured to the root object, which
+				// can lie outside the sphere; the ratio stays at 0 there.
+				float ratio = Mathf.Max(0, 1.0f - (distance / radius));
 
 				enemyE.rootObject.SendMessage("TimeBombed", damage*ratio);	
 			}
