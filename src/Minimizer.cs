@@ -35,11 +35,12 @@ public class Minimizer : Ability {
     //Trigger for impact
     void OnTriggerEnter(Collider touching)
     {
-        // Anything except layers 19 and 16 sets it off, including while it is still idle.
-        if (touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
+        // Once thrown, anything except layers 19 and 16 sets it off.
+        if (isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16)
         {
             Explode();
-            UpdateCooldown();
+            if (!isEnemy)
+                UpdateCooldown();
         }
     }
 
@@ -95,6 +96,7 @@ public class Minimizer : Ability {
         ResetRigidbody();
 
         minimizerMesh.SetActive(false);
+        fusionexpl.SetActive(true);
         fusionexpl.transform.position = transform.position;
         // Detached so the effect stays where the bomb exploded.
         fusionexpl.transform.parent = null;
@@ -121,9 +123,6 @@ public class Minimizer : Ability {
 
     public override void Activate()
     {
-        // Enabled at throw time so the explosion animation can play when it goes off.
-        fusionexpl.SetActive(true);
-
         base.Activate();
 
 
@@ -195,7 +194,7 @@ public class Minimizer : Ability {
                 //Hit controlled enemies
                 float distance = (location - enemy.rootObject.transform.position).magnitude;
                 // Shrink falls off linearly with distance: 5 at the centre, 2.5 at 6 units.
-                float scale = 1 - distance / radius;
+                float scale = Mathf.Max(0, 1 - distance / radius);
                 enemy.rootObject.SendMessage("Minimize", (damage * scale));
             }
         }

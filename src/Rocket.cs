@@ -32,10 +32,11 @@ public class Rocket : Ability {
 	void OnTriggerEnter(Collider touching)
 	{
 		// if the grenade hits the collider, block the collision and explode
-		if(touching.gameObject.layer != 19 && touching.gameObject.layer != 16 && touching.gameObject.layer != 14)
+		if(isActive && touching.gameObject.layer != 19 && touching.gameObject.layer != 16 && touching.gameObject.layer != 14)
 		{
 			Explode();
-			UpdateCooldown();
+			if(!isEnemy)
+				UpdateCooldown();
 		}
 			
 	}
@@ -89,6 +90,7 @@ public class Rocket : Ability {
 		ResetRigidbody();
 		RocketMesh.SetActive(false);
 		
+		fusionexpl.SetActive(true);
 		fusionexpl.transform.position = transform.position;
 		// Detached so the explosion stays in place while the rocket is reset.
 		fusionexpl.transform.parent = null;
@@ -111,7 +113,6 @@ public class Rocket : Ability {
 	
 	public override void Activate()
 	{
-		fusionexpl.SetActive(true);
 		base.Activate();
 		
 		transform.position = player.transform.position + new Vector3(0,3.0f,0);
