@@ -558,7 +558,7 @@ public class MissionController : MonoBehaviour
 		{
 			foreach(Transform child in companionParent.transform)
 			{
-				((Transform)child).gameObject.SetActive(false);
+				child.gameObject.SetActive(false);
 			}
 		}
 		
@@ -583,7 +583,7 @@ public class MissionController : MonoBehaviour
 				
 				foreach(Transform child in newParentNode.transform)
 				{
-					((Transform)child).gameObject.SetActive(false);
+					child.gameObject.SetActive(false);
 				}
 				
 				newParentNode.transform.parent = parent.transform;
