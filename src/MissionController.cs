@@ -501,19 +501,16 @@ public class MissionController : MonoBehaviour
 		// -152, -267.
 		foreach(AbilityItem ability in abilities)
 		{
-			GameObject tempAbility = Resources.Load("Abilities/" + ability.prefabName) as GameObject;
-			GameObject ability_inst = Instantiate(tempAbility, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject ability_inst = Instantiate(Resources.Load("Abilities/" + ability.prefabName), Vector3.zero, Quaternion.identity) as GameObject;
 			
 			// Object name is the prefab name up to the first '_'.
 			ability_inst.name = ability.prefabName.Split('_')[0];
 			ability_inst.transform.parent = abilityContainer.transform;
 			ability_inst.transform.localPosition = Vector3.zero;
 			
-			Ability ability_ = ability_inst.GetComponent<Ability>();
-			ability_.SetUpgradeValues(ability.damage, ability.radius, ability.length);
+			ability_inst.GetComponent<Ability>().SetUpgradeValues(ability.damage, ability.radius, ability.length);
 			
-			GameObject tempHandler = Resources.Load("Abilities/Ability_0") as GameObject;
-			GameObject handler_inst = Instantiate(tempHandler, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject handler_inst = Instantiate(Resources.Load("Abilities/Ability_0"), Vector3.zero, Quaternion.identity) as GameObject;
 			
 			handler_inst.name = "Ability_" + i;
 			handler_inst.transform.parent = handlerContainer.transform;
@@ -589,8 +586,7 @@ public class MissionController : MonoBehaviour
 				newParentNode.transform.parent = parent.transform;
 				Debug.Log("Insantiating: " + character.prefabName);
 				
-				GameObject temp = Resources.Load("Characters/" + character.prefabName) as GameObject;
-				GameObject char_inst = Instantiate(temp, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject char_inst = Instantiate(Resources.Load("Characters/" + character.prefabName), Vector3.zero, Quaternion.identity) as GameObject;
 				
 				char_inst.name = character.prefabName;
 				char_inst.transform.parent = newParentNode.transform;
@@ -637,10 +633,9 @@ public class MissionController : MonoBehaviour
 					weapName = weapName + "_lvl3";
 				}
 				
-				GameObject weap = Resources.Load("Weapons/Mission/" + weapName) as GameObject;
-				GameObject wepn = Instantiate(weap, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject weapon_inst = Instantiate(Resources.Load("Weapons/Mission/" + weapName), Vector3.zero, Quaternion.identity) as GameObject;
 				
-				Weapon weapon = wepn.GetComponent<Weapon>();
+				Weapon weapon = weapon_inst.GetComponent<Weapon>();
 				weapon.weaponInfo = weapons[i];
 				
 				newParentNode.GetComponent<Player>().AttachWeapon(weapon);
@@ -677,8 +672,7 @@ public class MissionController : MonoBehaviour
 	{
 		// Only the first customizable is spawned. If several transforms are tagged HeadSlot, the
 		// last one found wins.
-		GameObject temp = Resources.Load("Customizables/" + customizables[0].prefabName) as GameObject;
-		GameObject cust_inst = Instantiate(temp, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject cust_inst = Instantiate(Resources.Load("Customizables/" + customizables[0].prefabName), Vector3.zero, Quaternion.identity) as GameObject;
 		
 		Transform head = null;
 		Transform[] childTransforms = GameObject.FindGameObjectWithTag("Player").GetComponentsInChildren<Transform>();
@@ -699,10 +693,7 @@ public class MissionController : MonoBehaviour
 	
 	private GameObject GetContainer(string conName)
 	{
-		GameObject temp = Resources.Load("Characters/" + conName) as GameObject;
-		GameObject con_inst = Instantiate(temp, Vector3.zero, Quaternion.identity) as GameObject;
-		
-		return con_inst;
+		return Instantiate(Resources.Load("Characters/" + conName), Vector3.zero, Quaternion.identity) as GameObject;
 	}
 	
 	/// <summary>
