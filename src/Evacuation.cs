@@ -736,7 +736,7 @@ public class Evacuation : MonoBehaviour {
 			
 			if(_numStars != 0)
 			{
-				changeInRanking = (int)((float)changeInRanking * ((float)_numStars/3.0f));
+				changeInRanking = (int)(changeInRanking * (_numStars/3.0f));
 			}
 			
 			if(didWin)
@@ -817,19 +817,19 @@ public class Evacuation : MonoBehaviour {
 		int percentageForCore = 1000;
 		if(diffInLevel >= 4)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.05f);
+			percentageForCore = (int)(percentageForCore * 0.05f);
 		}
 		else if(diffInLevel == 3)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.25f);
+			percentageForCore = (int)(percentageForCore * 0.25f);
 		}
 		else if(diffInLevel == 2)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.50f);
+			percentageForCore = (int)(percentageForCore * 0.50f);
 		}
 		else if(diffInLevel == 1)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.90f);
+			percentageForCore = (int)(percentageForCore * 0.90f);
 		}
 		
 		GameObject tower = GameObject.FindGameObjectWithTag("MP_Base");
