@@ -351,8 +351,8 @@ public class Evacuation : MonoBehaviour {
                     {
                         if (widget.gameObject.tag != "Persist")
                         {
-                            Color temp2 = widget.color;
-                            TweenColor.Begin(widget.gameObject, 1.0f, new Color(temp2.r, temp2.g, temp2.b, 0.0f));
+                            Color widgetColor = widget.color;
+                            TweenColor.Begin(widget.gameObject, 1.0f, new Color(widgetColor.r, widgetColor.g, widgetColor.b, 0.0f));
 
                             if (widget.transform.parent.collider != null)
                             {
