@@ -729,7 +729,7 @@ public class Evacuation : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (0.1f);
 		
-		_database.m_Client.BigDB.Load ("PlayerLevel", SystemInfo.deviceUniqueIdentifier, delegate(PlayerIOClient.DatabaseObject value2) {
+		_database.m_Client.BigDB.Load ("PlayerLevel", SystemInfo.deviceUniqueIdentifier, delegate(PlayerIOClient.DatabaseObject playerLevel) {
 			
 			int ourskill = 0;
 			int changeInRanking = _database.GetTrophyChange(_database.rankedSkill, oppSkill, didWin);
@@ -741,27 +741,27 @@ public class Evacuation : MonoBehaviour {
 			
 			if(didWin)
 			{
-				if(value2.Contains("RaidingVictory"))
+				if(playerLevel.Contains("RaidingVictory"))
 				{
-					value2.Set("RaidingVictory", (1 + value2.GetInt("RaidingVictory")));
+					playerLevel.Set("RaidingVictory", (1 + playerLevel.GetInt("RaidingVictory")));
 				}
 				else
 				{
-					value2.Set("RaidingVictory", 1);
+					playerLevel.Set("RaidingVictory", 1);
 				}
 			}
 			
 			scoreChange = changeInRanking;
 			
-			ourskill = value2.GetInt ("RankedSkill") + changeInRanking;
+			ourskill = playerLevel.GetInt ("RankedSkill") + changeInRanking;
 			
 			if(ourskill <= 0)
 			{
 				ourskill = 0;
 			}
 			
-			value2.Set ("RankedSkill", ourskill);
-			value2.Save ();
+			playerLevel.Set ("RankedSkill", ourskill);
+			playerLevel.Save ();
 			
 			if(this.displayedPost)
 				return;
