@@ -55,8 +55,7 @@ public class LoadManager
 		ScenetoLoad = "Blank";
 		GameObject go = GameObject.Find("ServerController");
 		ServerController serverCon = go.GetComponent<ServerController>();
-		int bDifficulty = PlayerPrefs.GetInt("MPFirstStart");
-		if( bDifficulty == 1 )
+		if( PlayerPrefs.GetInt("MPFirstStart") == 1 )
 		{
 			Debug.Log("GETTING OLD STATE");
 			if( ServerController.CheckInternet() )
@@ -69,8 +68,7 @@ public class LoadManager
 	{
 		GameObject go = GameObject.Find("ServerController");
 		ServerController serverCon = go.GetComponent<ServerController>();
-		int bDifficulty = PlayerPrefs.GetInt("MPFirstStart");
-		if( bDifficulty == 1 )
+		if( PlayerPrefs.GetInt("MPFirstStart") == 1 )
 		{
 			Debug.Log("GETTING OLD STATE");
 			if( ServerController.CheckInternet())
