@@ -20,7 +20,7 @@ public class LoadManager
 		
         if (m_Loading == null)
         {
-            m_Loading = Object.Instantiate(Resources.Load("UI/LoadingUI") as GameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            m_Loading = Object.Instantiate(Resources.Load("UI/LoadingUI"), Vector3.zero, Quaternion.identity) as GameObject;
             m_Loading.gameObject.name = "LoadingUI";
             Object.DontDestroyOnLoad(m_Loading);
         }
