@@ -351,8 +351,8 @@ public class Evacuation : MonoBehaviour {
                     {
                         if (widget.gameObject.tag != "Persist")
                         {
-                            Color temp2 = widget.color;
-                            TweenColor.Begin(widget.gameObject, 1.0f, new Color(temp2.r, temp2.g, temp2.b, 0.0f));
+                            Color widgetColor = widget.color;
+                            TweenColor.Begin(widget.gameObject, 1.0f, new Color(widgetColor.r, widgetColor.g, widgetColor.b, 0.0f));
 
                             if (widget.transform.parent.collider != null)
                             {
@@ -729,39 +729,39 @@ public class Evacuation : MonoBehaviour {
 	{
 		yield return new WaitForSeconds (0.1f);
 		
-		_database.m_Client.BigDB.Load ("PlayerLevel", SystemInfo.deviceUniqueIdentifier, delegate(PlayerIOClient.DatabaseObject value2) {
+		_database.m_Client.BigDB.Load ("PlayerLevel", SystemInfo.deviceUniqueIdentifier, delegate(PlayerIOClient.DatabaseObject playerLevel) {
 			
 			int ourskill = 0;
 			int changeInRanking = _database.GetTrophyChange(_database.rankedSkill, oppSkill, didWin);
 			
 			if(_numStars != 0)
 			{
-				changeInRanking = (int)((float)changeInRanking * ((float)_numStars/3.0f));
+				changeInRanking = (int)(changeInRanking * (_numStars/3.0f));
 			}
 			
 			if(didWin)
 			{
-				if(value2.Contains("RaidingVictory"))
+				if(playerLevel.Contains("RaidingVictory"))
 				{
-					value2.Set("RaidingVictory", (1 + value2.GetInt("RaidingVictory")));
+					playerLevel.Set("RaidingVictory", (1 + playerLevel.GetInt("RaidingVictory")));
 				}
 				else
 				{
-					value2.Set("RaidingVictory", 1);
+					playerLevel.Set("RaidingVictory", 1);
 				}
 			}
 			
 			scoreChange = changeInRanking;
 			
-			ourskill = value2.GetInt ("RankedSkill") + changeInRanking;
+			ourskill = playerLevel.GetInt ("RankedSkill") + changeInRanking;
 			
 			if(ourskill <= 0)
 			{
 				ourskill = 0;
 			}
 			
-			value2.Set ("RankedSkill", ourskill);
-			value2.Save ();
+			playerLevel.Set ("RankedSkill", ourskill);
+			playerLevel.Save ();
 			
 			if(this.displayedPost)
 				return;
@@ -817,19 +817,19 @@ public class Evacuation : MonoBehaviour {
 		int percentageForCore = 1000;
 		if(diffInLevel >= 4)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.05f);
+			percentageForCore = (int)(percentageForCore * 0.05f);
 		}
 		else if(diffInLevel == 3)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.25f);
+			percentageForCore = (int)(percentageForCore * 0.25f);
 		}
 		else if(diffInLevel == 2)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.50f);
+			percentageForCore = (int)(percentageForCore * 0.50f);
 		}
 		else if(diffInLevel == 1)
 		{
-			percentageForCore = (int)((float)percentageForCore * 0.90f);
+			percentageForCore = (int)(percentageForCore * 0.90f);
 		}
 		
 		GameObject tower = GameObject.FindGameObjectWithTag("MP_Base");

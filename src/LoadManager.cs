@@ -20,7 +20,7 @@ public class LoadManager
 		
         if (m_Loading == null)
         {
-            m_Loading = Object.Instantiate(Resources.Load("UI/LoadingUI") as GameObject, Vector3.zero, Quaternion.identity) as GameObject;
+            m_Loading = Object.Instantiate(Resources.Load("UI/LoadingUI"), Vector3.zero, Quaternion.identity) as GameObject;
             m_Loading.gameObject.name = "LoadingUI";
             Object.DontDestroyOnLoad(m_Loading);
         }
@@ -55,8 +55,7 @@ public class LoadManager
 		ScenetoLoad = "Blank";
 		GameObject go = GameObject.Find("ServerController");
 		ServerController serverCon = go.GetComponent<ServerController>();
-		int bDifficulty = PlayerPrefs.GetInt("MPFirstStart");
-		if( bDifficulty == 1 )
+		if( PlayerPrefs.GetInt("MPFirstStart") == 1 )
 		{
 			Debug.Log("GETTING OLD STATE");
 			if( ServerController.CheckInternet() )
@@ -69,8 +68,7 @@ public class LoadManager
 	{
 		GameObject go = GameObject.Find("ServerController");
 		ServerController serverCon = go.GetComponent<ServerController>();
-		int bDifficulty = PlayerPrefs.GetInt("MPFirstStart");
-		if( bDifficulty == 1 )
+		if( PlayerPrefs.GetInt("MPFirstStart") == 1 )
 		{
 			Debug.Log("GETTING OLD STATE");
 			if( ServerController.CheckInternet())
