@@ -34,12 +34,12 @@ public class MPManager : MonoBehaviour {
 	/// </summary>
 	private void ClearOldPrefabs()
 	{
-		GameObject temp = GameObject.Find("Buildings");
-		GameObject temp2 = GameObject.Find("Enemies");
+		GameObject buildingsRoot = GameObject.Find("Buildings");
+		GameObject enemiesRoot = GameObject.Find("Enemies");
 		
-		MPEStructureItem[] buildings = temp.GetComponentsInChildren<MPEStructureItem>();
-		TimeGuardianEnemy[] enemies = temp2.GetComponentsInChildren<TimeGuardianEnemy>();
-		MPEObstacle[] obstacles = temp.GetComponentsInChildren<MPEObstacle>();
+		MPEStructureItem[] buildings = buildingsRoot.GetComponentsInChildren<MPEStructureItem>();
+		TimeGuardianEnemy[] enemies = enemiesRoot.GetComponentsInChildren<TimeGuardianEnemy>();
+		MPEObstacle[] obstacles = buildingsRoot.GetComponentsInChildren<MPEObstacle>();
 		
 		for(int i = 0; i < buildings.Length; i ++) 
 		{
@@ -68,28 +68,28 @@ public class MPManager : MonoBehaviour {
 		Destroy(EditorUI);
 		Resources.UnloadUnusedAssets();
 		
-		GameObject temp = GameObject.Find("ServerController");
+		GameObject database = GameObject.Find("ServerController");
 		if(!isEditor)
 		{
-			if(temp != null)
+			if(database != null)
 			{
-				temp.GetComponent<ServerController>().isRaiding = false;
-				temp.GetComponent<ServerController>().ReportRaiderAttacked(false);
+				database.GetComponent<ServerController>().isRaiding = false;
+				database.GetComponent<ServerController>().ReportRaiderAttacked(false);
 			}
 		}
 		else if(isEditor)
 		{
-			if(temp != null)
+			if(database != null)
 			{
-				if(!temp.GetComponent<ServerController>().isRaiding)
+				if(!database.GetComponent<ServerController>().isRaiding)
 				{
-					temp.GetComponent<ServerController>().SaveBuildingsAndWait(false, false);
-					temp.GetComponent<ServerController>().SaveOnlineStatus(false);
+					database.GetComponent<ServerController>().SaveBuildingsAndWait(false, false);
+					database.GetComponent<ServerController>().SaveOnlineStatus(false);
 				}
 				else
 				{
-					temp.GetComponent<ServerController>().SaveBuildingsAndWait(true, false);
-					temp.GetComponent<ServerController>().SaveOnlineStatus(true);
+					database.GetComponent<ServerController>().SaveBuildingsAndWait(true, false);
+					database.GetComponent<ServerController>().SaveOnlineStatus(true);
 				}
 			}
 		}
@@ -101,15 +101,15 @@ public class MPManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator OnApplicationPause(bool bState){
 		if(bState){
-			GameObject temp = GameObject.Find("ServerController");
+			GameObject database = GameObject.Find("ServerController");
 			// isReloading stops a second pause during the reload from saving a half-torn-down
 			// editor scene.
 			if(isEditor && ! isReloading)
 			{
 				
-				temp.GetComponent<ServerController>().SavePlayerInfo();
-				temp.GetComponent<ServerController>().SaveBuildingsAndWait(false, false);
-				temp.GetComponent<ServerController>().SaveOnlineStatus(false);
+				database.GetComponent<ServerController>().SavePlayerInfo();
+				database.GetComponent<ServerController>().SaveBuildingsAndWait(false, false);
+				database.GetComponent<ServerController>().SaveOnlineStatus(false);
 			}
 			_lastTimePlayed = System.DateTime.UtcNow;
 		}else {
@@ -149,10 +149,10 @@ public class MPManager : MonoBehaviour {
 					
 					if(!isEditor)
 					{
-						GameObject temp = GameObject.Find("ServerController");
-						temp.GetComponent<ServerController>().isRaiding = false;
-						temp.GetComponent<ServerController>().ReportRaiderAttacked(false);
-						temp.GetComponent<ServerController>().SaveOnlineStatus(false);
+						GameObject database = GameObject.Find("ServerController");
+						database.GetComponent<ServerController>().isRaiding = false;
+						database.GetComponent<ServerController>().ReportRaiderAttacked(false);
+						database.GetComponent<ServerController>().SaveOnlineStatus(false);
 						
 					}
 					
@@ -160,13 +160,13 @@ public class MPManager : MonoBehaviour {
 					
 				}else
 				{
-					GameObject temp = GameObject.Find("ServerController");
+					GameObject database = GameObject.Find("ServerController");
 					if(isEditor && ! isReloading)
 					{
 						Debug.Log("Saving");
-						temp.GetComponent<ServerController>().SavePlayerInfo();
-						temp.GetComponent<ServerController>().SaveBuildingsAndWait(true, false);
-						temp.GetComponent<ServerController>().SaveOnlineStatus(true);
+						database.GetComponent<ServerController>().SavePlayerInfo();
+						database.GetComponent<ServerController>().SaveBuildingsAndWait(true, false);
+						database.GetComponent<ServerController>().SaveOnlineStatus(true);
 					}
 					
 				
@@ -184,9 +184,7 @@ public class MPManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(2.0f);
 		
-		GameObject temp = GameObject.Find("ServerController");
-		
-		m_Database = temp.GetComponent<ServerController>();
+		m_Database = GameObject.Find("ServerController").GetComponent<ServerController>();
 		
 		Debug.Log(m_Database.isBeingAttacked +" is BEING ATTACKED!");
 		if(m_Database.isBeingAttacked)
@@ -195,11 +193,11 @@ public class MPManager : MonoBehaviour {
 			
 			// NGUI anchors in a spawned prefab must be pointed at the HUD camera or they position
 			// against the wrong camera.
-			GameObject temp2 = (GameObject)Instantiate((GameObject)Resources.Load("HUD/BeingRaided"));		
-			temp2.transform.parent = camera.transform;
-			temp2.transform.localScale = new Vector3(1,1,1);
+			GameObject warning = (GameObject)Instantiate(Resources.Load("HUD/BeingRaided"));		
+			warning.transform.parent = camera.transform;
+			warning.transform.localScale = new Vector3(1,1,1);
 			
-			UIAnchor[] anchors = temp2.GetComponentsInChildren<UIAnchor>();
+			UIAnchor[] anchors = warning.GetComponentsInChildren<UIAnchor>();
 			
 			for(int i = 0; i < anchors.Length; i++) {
 					
@@ -225,15 +223,13 @@ public class MPManager : MonoBehaviour {
 			tutorial.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.LoadRaid){
 			tutorial.GetComponent<MPTutorialManager>().NextPage();
 			
-			GameObject temp = GameObject.Find("Buildings");
-			TowerObject[] towers = temp.GetComponentsInChildren<TowerObject>();
+			TowerObject[] towers = GameObject.Find("Buildings").GetComponentsInChildren<TowerObject>();
 			for(int i = 0; i < towers.Length; i++) {
 					
 				towers[i].SetHealthMP(45);
 			}
 			
-			GameObject temp2 = GameObject.Find("Enemies");
-			TimeGuardianEnemy[] enemies = temp2.GetComponentsInChildren<TimeGuardianEnemy>();
+			TimeGuardianEnemy[] enemies = GameObject.Find("Enemies").GetComponentsInChildren<TimeGuardianEnemy>();
 			for(int i = 0; i < enemies.Length; i++) {
 					
 				enemies[i].SetPortalEnemyHealth(45);
@@ -288,7 +284,7 @@ public class MPManager : MonoBehaviour {
 				server.showAd = false;
 			}
 			
-			EditorUI = (GameObject)Instantiate((GameObject)Resources.Load("UI/MPEditorUI"));
+			EditorUI = (GameObject)Instantiate(Resources.Load("UI/MPEditorUI"));
 			GameObject camera = GameObject.FindGameObjectWithTag("HUDCamera");
 			
 			EditorUI.transform.parent = camera.transform;
