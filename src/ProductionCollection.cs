@@ -313,19 +313,19 @@ public class ProductionCollection : MonoBehaviour {
 	/// </summary>
 	public void CalculateTimePassed()
 	{
-		DateTime temp = DateTime.UtcNow;
+		DateTime currentTime = DateTime.UtcNow;
 		
 		Debug.Log("Retrieved Time: "+lastKnownTime);
 		
-		double temp2 = (temp.Subtract(lastKnownTime)).TotalSeconds;
+		double secondsPassed = (currentTime.Subtract(lastKnownTime)).TotalSeconds;
 		
-		Debug.Log("Seconds Past: "+temp2);
-		float final = (float)temp2 * (productionRatePerHour/3600.0f);
+		Debug.Log("Seconds Past: "+secondsPassed);
+		float final = (float)secondsPassed * (productionRatePerHour/3600.0f);
 		
 		Debug.Log("Amount added: "+final);
 		
 		//Added on for boosts
-		double boostTimePassed = (temp.Subtract(boostStartTime)).TotalHours;
+		double boostTimePassed = (currentTime.Subtract(boostStartTime)).TotalHours;
 		// An expired boost is cleared before crediting, so a boost that ended while away doubles
 		// the whole gap or none of it.
 		if(boostTimePassed >= 24){
@@ -338,7 +338,7 @@ public class ProductionCollection : MonoBehaviour {
 			AddProduction(2.0f * final);
 		}
 		
-		localTimer = temp;
+		localTimer = currentTime;
 	}
 	
 	/// <summary>
