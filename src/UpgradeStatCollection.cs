@@ -253,7 +253,7 @@ public class UpgradeStatCollection : MonoBehaviour {
 						FinishPhase.transform.position = gameObject.transform.position;
 						FinishPhase.SetActive(true);
 						
-						GameObject MPTutMan = GameObject.Find("MPTutorialManager") as GameObject;
+						GameObject MPTutMan = GameObject.Find("MPTutorialManager");
 						if(MPTutMan != null) {
 							if(MPTutMan.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.FinishSniperTower) {
 								MPEController.instance.selectUI.GetComponent<MPESelectedUI>().TutorialUpgradeFinish();						
