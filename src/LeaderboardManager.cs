@@ -81,11 +81,11 @@ public class LeaderboardManager : MonoBehaviour
 	{
 		if( FacebookAndroid.isSessionValid())
 		{
-			Facebook.instance.getFriends((string arg1, FacebookFriendsResult arg2)=> {
+			Facebook.instance.getFriends((string error, FacebookFriendsResult result)=> {
 				List<string> friends = new List<string>();
-				for( int i = 0; i < arg2.data.Count; i ++ )
+				for( int i = 0; i < result.data.Count; i ++ )
 				{
-					friends.Add(arg2.data[i].id);
+					friends.Add(result.data[i].id);
 				}
 				_database.GetFriends(GetFriends, friends);
 			});
@@ -96,11 +96,11 @@ public class LeaderboardManager : MonoBehaviour
 	{
 		if( FacebookAndroid.isSessionValid())
 		{
-			Facebook.instance.getFriends((string arg1, FacebookFriendsResult arg2)=> {
+			Facebook.instance.getFriends((string error, FacebookFriendsResult result)=> {
 				List<string> friends = new List<string>();
-				for( int i = 0; i < arg2.data.Count; i ++ )
+				for( int i = 0; i < result.data.Count; i ++ )
 				{
-					friends.Add(arg2.data[i].id);
+					friends.Add(result.data[i].id);
 				}
 				_database.GetFriends(GetFriendsAndDisplay, friends);
 			});
