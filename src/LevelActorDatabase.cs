@@ -23,20 +23,20 @@ namespace NTPMP
 			rotation = t.eulerAngles.y;
 		}
 		
-		public virtual void Save (DatabaseObject o, string p)
+		public virtual void Save (DatabaseObject record, string prefix)
 		{
-			o.Set(p + "Prefab", prefabPath);
-			o.Set(p + "X", position.x);
-			o.Set(p + "Y", position.y);
-			o.Set(p + "Z", position.z);
-			o.Set(p + "Rot", rotation);
+			record.Set(prefix + "Prefab", prefabPath);
+			record.Set(prefix + "X", position.x);
+			record.Set(prefix + "Y", position.y);
+			record.Set(prefix + "Z", position.z);
+			record.Set(prefix + "Rot", rotation);
 		}
 		
-		public virtual void Load (DatabaseObject o, string p)
+		public virtual void Load (DatabaseObject record, string prefix)
 		{
-			prefabPath = o.GetString(p + "Prefab");
-			position = new Vector3(o.GetFloat(p + "X"), o.GetFloat(p + "Y"), o.GetFloat(p + "Z"));
-			rotation = o.GetFloat(p + "Rot");
+			prefabPath = record.GetString(prefix + "Prefab");
+			position = new Vector3(record.GetFloat(prefix + "X"), record.GetFloat(prefix + "Y"), record.GetFloat(prefix + "Z"));
+			rotation = record.GetFloat(prefix + "Rot");
 		}
 		
 		public virtual GameObject Spawn (Transform parent)

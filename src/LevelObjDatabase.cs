@@ -48,30 +48,30 @@ namespace NTPMP
 			}
 		}
 		
-		public override void Save (DatabaseObject o, string p)
+		public override void Save (DatabaseObject record, string prefix)
 		{
-			base.Save(o, p);
-			o.Set(p + "Level", level);
-			o.Set(p + "Upgrading", upgrading);
-			o.Set(p + "UpgradeTime", upgradeTime);
-			o.Set(p + "ProductionTime", productionTime);
-			o.Set(p + "Boost", boost);
-			o.Set(p + "BoostTime", boostTime);
-			o.Set(p + "Building", underConstruction);
-			o.Set(p + "BuildStart", buildStart);
+			base.Save(record, prefix);
+			record.Set(prefix + "Level", level);
+			record.Set(prefix + "Upgrading", upgrading);
+			record.Set(prefix + "UpgradeTime", upgradeTime);
+			record.Set(prefix + "ProductionTime", productionTime);
+			record.Set(prefix + "Boost", boost);
+			record.Set(prefix + "BoostTime", boostTime);
+			record.Set(prefix + "Building", underConstruction);
+			record.Set(prefix + "BuildStart", buildStart);
 		}
 		
-		public override void Load (DatabaseObject o, string p)
+		public override void Load (DatabaseObject record, string prefix)
 		{
-			base.Load(o, p);
-			level = o.GetInt(p + "Level");
-			upgrading = o.GetBool(p + "Upgrading");
-			upgradeTime = o.GetDateTime(p + "UpgradeTime");
-			productionTime = o.GetDateTime(p + "ProductionTime");
-			boost = o.GetInt(p + "Boost");
-			boostTime = o.GetDateTime(p + "BoostTime");
-			underConstruction = o.GetBool(p + "Building");
-			buildStart = o.GetDateTime(p + "BuildStart");
+			base.Load(record, prefix);
+			level = record.GetInt(prefix + "Level");
+			upgrading = record.GetBool(prefix + "Upgrading");
+			upgradeTime = record.GetDateTime(prefix + "UpgradeTime");
+			productionTime = record.GetDateTime(prefix + "ProductionTime");
+			boost = record.GetInt(prefix + "Boost");
+			boostTime = record.GetDateTime(prefix + "BoostTime");
+			underConstruction = record.GetBool(prefix + "Building");
+			buildStart = record.GetDateTime(prefix + "BuildStart");
 		}
 		
 		public override GameObject Spawn (Transform parent)
