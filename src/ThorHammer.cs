@@ -293,7 +293,7 @@ public class ThorHammer : Weapon
 			// Searches a 30-unit sphere around the primary target for layers 15 and 22. Layer-15
 			// enemies that report being in a tower are skipped, and so are the primary target's own
 			// colliders, which already have slot 0.
-			Collider[] foundGameobjects = Physics.OverlapSphere(((Component)target).gameObject.transform.position, 30.0f);
+			Collider[] foundGameobjects = Physics.OverlapSphere(target.gameObject.transform.position, 30.0f);
 			foreach(Collider c in foundGameobjects)
 			{
 				
