@@ -11,7 +11,7 @@ public class GatlingGun : Weapon {
 	public GameObject weaponProjectile;
 	protected int bulletsFired;
 	public float projectileSpeed = 5f;
-	private float bulletsPerSecond = 0.35f;
+	private float interval = 0.35f;
 	
 	protected void Start () {
 		base.Start();
@@ -57,8 +57,8 @@ public class GatlingGun : Weapon {
 			projectileSpeed =  25f;
 			damage = _damage;
 			range = 14f;
-			// Interval in seconds between shots, passed to InvokeRepeating despite the name.
-			bulletsPerSecond = 0.35f;
+			// Interval in seconds between shots, passed to InvokeRepeating.
+			interval = 0.35f;
 		}
 	}
 	
@@ -78,7 +78,7 @@ public class GatlingGun : Weapon {
 		// second interval.
 		fireRate = Mathf.Round(weaponInfo.fireRate / 10f);
 		range = weaponInfo.range;
-		bulletsPerSecond = 2f / fireRate;
+		interval = 2f / fireRate;
 	}
 	
 	public override void CeaseFire()
@@ -110,7 +110,7 @@ public class GatlingGun : Weapon {
 				// The lead is measured from here, so the burst's first shot aims straight at the
 				// target.
 				lastPosition = target.position + new Vector3(0f, 2f, 0f);
-				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
+				InvokeRepeating("ShootGun", 0.01f, interval);
 				isFiring = true;
 			}
 		}

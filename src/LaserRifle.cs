@@ -102,11 +102,11 @@ public class LaserRifle : Weapon {
 			{
 				// Interval between shots in seconds, e.g. fireRate 4 fires every 0.5 seconds;
 				// fireRate 0 would divide by zero.
-				float bulletsPerSecond = (2f / fireRate);
+				float interval = (2f / fireRate);
 				// The lead is measured from here, so the burst's first shot aims straight at the
 				// target.
 				lastPosition = target.position + new Vector3(0f, 2f, 0f);
-				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
+				InvokeRepeating("ShootGun", 0.01f, interval);
 				isFiring = true;
 			}
 		}

@@ -27,11 +27,11 @@ public class Pistol : Weapon {
 		if(target != null && !isFiring)
 		{	
 			// Shot interval in seconds: fireRate 4 gives 0.5; fireRate 0 divides by zero.
-			float bulletsPerSecond = (2f / fireRate);
+			float interval = (2f / fireRate);
 			// The lead is measured from here, so the burst's first shot aims straight at the
 			// target.
 			lastPosition = target.position + new Vector3(0f, 2f, 0f);
-			InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
+			InvokeRepeating("ShootGun", 0.01f, interval);
 			isFiring = true;
 		}
 		
