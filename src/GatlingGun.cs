@@ -141,7 +141,7 @@ public class GatlingGun : Weapon {
 			ejectAmin.Play();
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
-			bullet.projectileLife = this.range / projectileSpeed;
+			bullet.projectileLife = range / projectileSpeed;
 			
 			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
@@ -158,8 +158,8 @@ public class GatlingGun : Weapon {
 			int direction = Random.Range(0, 2);
 			// Spread: at accuracy 0.65 the lerp factor falls in 0.65 to 1.0, blending the
 			// perpendicular into the forward direction; 1.0 gives no sideways drift.
-			float range =  1f - accuracy;
-			float randomAccuracy = Random.Range(0f, range);
+			float accuracyLeftOver =  1f - accuracy;
+			float randomAccuracy = Random.Range(0f, accuracyLeftOver);
 			
 			if(direction == 0)
 			{

@@ -146,7 +146,7 @@ public class LaserRifle : Weapon {
 			}
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;   
-			bullet.projectileLife = this.range / projectileSpeed;
+			bullet.projectileLife = range / projectileSpeed;
 			
 			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
@@ -162,8 +162,8 @@ public class LaserRifle : Weapon {
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
 			// The spread goes to one side or the other: the integer overload gives 0 or 1.
 			int direction = Random.Range(0, 2);
-			float range =  1f - accuracy;
-			float randomAccuracy = Random.Range(0f, range);
+			float accuracyLeftOver =  1f - accuracy;
+			float randomAccuracy = Random.Range(0f, accuracyLeftOver);
 			
 			if(direction == 0)
 			{

@@ -65,8 +65,8 @@ public class Pistol : Weapon {
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
 			// The spread goes to one side or the other: the integer overload gives 0 or 1.
 			int direction = Random.Range(0, 2);
-			float range =  1f - accuracy;
-			float randomAccuracy = Random.Range(0f, range);
+			float accuracyLeftOver =  1f - accuracy;
+			float randomAccuracy = Random.Range(0f, accuracyLeftOver);
 			
 			if(direction == 0)
 			{
