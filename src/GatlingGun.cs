@@ -136,9 +136,9 @@ public class GatlingGun : Weapon {
 			bullet.gameObject.SetActive(true);
 			bullet.life = Time.time;
 			bullet.isActive = true;
-			Animation ejectAmin = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-			ejectAmin.Stop();
-			ejectAmin.Play();
+			Animation ejectAnim = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+			ejectAnim.Stop();
+			ejectAnim.Play();
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
 			bullet.projectileLife = range / projectileSpeed;

@@ -140,9 +140,9 @@ public class LaserRifle : Weapon {
 			}
 			else
 			{
-				Animation ejectAmin = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-				ejectAmin.Stop();
-				ejectAmin.Play();
+				Animation ejectAnim = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+				ejectAnim.Stop();
+				ejectAnim.Play();
 			}
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;   

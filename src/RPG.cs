@@ -148,9 +148,9 @@ public class RPG : Weapon
             instantiatedPrg.gameObject.SetActive(true);
             instantiatedPrg.life = Time.time;
             instantiatedPrg.isActive = true;
-            Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-            prjectileAnimation.Stop();
-            prjectileAnimation.Play();
+            Animation projectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+            projectileAnimation.Stop();
+            projectileAnimation.Play();
             instantiatedPrg.isActive = true;
             instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position + muzzleJoint.transform.forward*2;
 

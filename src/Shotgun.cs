@@ -135,9 +135,9 @@ public class Shotgun : Weapon
                 instantiatedPrg.gameObject.SetActive(true);
                 instantiatedPrg.life = Time.time;
                 instantiatedPrg.isActive = true;
-                Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-                prjectileAnimation.Stop();
-                prjectileAnimation.Play();
+                Animation projectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+                projectileAnimation.Stop();
+                projectileAnimation.Play();
                 instantiatedPrg.isActive = true;
                 instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
                 // Each pellet is offset on x and z by up to half the spread either way, centred on

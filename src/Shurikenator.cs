@@ -112,9 +112,9 @@ public class Shurikenator : Weapon
                 instantiatedPrg.gameObject.SetActive(true);
                 instantiatedPrg.life = Time.time;
                 instantiatedPrg.isActive = true;
-                Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-                prjectileAnimation.Stop();
-                prjectileAnimation.Play();
+                Animation projectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+                projectileAnimation.Stop();
+                projectileAnimation.Play();
                 instantiatedPrg.isActive = true;
                 // The second and third stars are placed 1.5 units behind the previous star along
                 // its forward axis, forming a trail.

@@ -127,9 +127,9 @@ public class SilentDeadly : Weapon
             instantiatedPrg.isActive = true;
             // Gas uses a child ParticleSystem instead of the "MODifyer"/"Animator" Animation path,
             // and restarts it so each shot replays from the start.
-            ParticleSystem prjectileAnimation = instantiatedPrg.transform.GetComponentInChildren<ParticleSystem>();
-            prjectileAnimation.Stop();
-            prjectileAnimation.Play();
+            ParticleSystem projectileParticles = instantiatedPrg.transform.GetComponentInChildren<ParticleSystem>();
+            projectileParticles.Stop();
+            projectileParticles.Play();
             instantiatedPrg.isActive = true;
             instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
             instantiatedPrg.projectileLife = range / projectileSpeed;

@@ -106,9 +106,9 @@ public class TankRifle : Weapon
             instantiatedPrg.gameObject.SetActive(true);
             instantiatedPrg.life = Time.time;
             instantiatedPrg.isActive = true;
-            Animation prjectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-            prjectileAnimation.Stop();
-            prjectileAnimation.Play();
+            Animation projectileAnimation = instantiatedPrg.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+            projectileAnimation.Stop();
+            projectileAnimation.Play();
             instantiatedPrg.isActive = true;
             instantiatedPrg.gameObject.transform.position = muzzleJoint.transform.position;
             // Range 16 at the default speed of 5 gives a shell life of 3.2 seconds.
