@@ -167,13 +167,13 @@ public class RPG : Weapon
             lastPosition = targetBody;
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
-            Vector3 n = Vector3.Normalize(predictedPos - transform.position);
-            Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
-            int i = UnityEngine.Random.Range(0, 2);
+            Vector3 enemyDirection = Vector3.Normalize(predictedPos - transform.position);
+            Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
+            int direction = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
 
-            instantiatedPrg.direction = n + Vector3.Lerp(i == 0 ? t : -t, n, accuracy + randAccuracy);
+            instantiatedPrg.direction = enemyDirection + Vector3.Lerp(direction == 0 ? perpDirection : -perpDirection, enemyDirection, accuracy + randAccuracy);
 
             instantiatedPrg.projectileSpeed = projectileSpeed;
                 instantiatedPrg.damage = damage;

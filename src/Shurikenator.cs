@@ -132,18 +132,18 @@ public class Shurikenator : Weapon
                 float offsetz = target.transform.position.z - lastPosition.z;
                 Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
                 gunShotAudio.Play();
-                Vector3 n = Vector3.Normalize(predictedPos - transform.position);
-                Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
+                Vector3 enemyDirection = Vector3.Normalize(predictedPos - transform.position);
+                Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
                 // The spread goes to one side or the other: the integer overload gives 0 or 1.
-                int i = UnityEngine.Random.Range(0, 2);
+                int direction = UnityEngine.Random.Range(0, 2);
                 float accuracyLeftOver = 1 - accuracy;
                 float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
-                // Lerp weight accuracy + randAccuracy ranges from accuracy to 1; at 1 this gives n
-                // + n, which points along n.
-                if (i == 0)
-                    instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
+                // Lerp weight accuracy + randAccuracy ranges from accuracy to 1; at 1 this gives
+                // enemyDirection + enemyDirection, which points along enemyDirection.
+                if (direction == 0)
+                    instantiatedPrg.direction = enemyDirection + Vector3.Lerp(perpDirection, enemyDirection, accuracy + randAccuracy);
                 else
-                    instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
+                    instantiatedPrg.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randAccuracy);
 
                 instantiatedPrg.projectileSpeed = projectileSpeed;
                 instantiatedPrg.damage = damage;

@@ -120,16 +120,16 @@ public class TankRifle : Weapon
             Vector3 predictedPos = targetBody + new Vector3(offsetx, offsety, offsetz) * 2;
             gunShotAudio.Play();
 
-            Vector3 n = Vector3.Normalize(predictedPos - transform.position);
-            Vector3 t = Vector3.Cross(n, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
+            Vector3 enemyDirection = Vector3.Normalize(predictedPos - transform.position);
+            Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0.0f, 1.0f, 0.0f)).normalized;
             // The spread goes to one side or the other: the integer overload gives 0 or 1.
-            int i = UnityEngine.Random.Range(0, 2);
+            int direction = UnityEngine.Random.Range(0, 2);
             float accuracyLeftOver = 1 - accuracy;
             float randAccuracy = UnityEngine.Random.Range(0, accuracyLeftOver);
-            if (i == 0)
-                instantiatedPrg.direction = n + Vector3.Lerp(t, n, accuracy + randAccuracy);
+            if (direction == 0)
+                instantiatedPrg.direction = enemyDirection + Vector3.Lerp(perpDirection, enemyDirection, accuracy + randAccuracy);
             else
-                instantiatedPrg.direction = n + Vector3.Lerp(-t, n, accuracy + randAccuracy);
+                instantiatedPrg.direction = enemyDirection + Vector3.Lerp(-perpDirection, enemyDirection, accuracy + randAccuracy);
             instantiatedPrg.projectileSpeed = projectileSpeed;
             instantiatedPrg.damage = damage;
             instantiatedPrg.m_isEnemy = isEnemy;
