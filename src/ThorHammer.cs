@@ -61,7 +61,7 @@ public class ThorHammer : Weapon
 	// Update is called once per frame
 	protected override void Update () 
 	{
-		Vector3 rayOrigin = transform.TransformDirection(Vector3.forward);
+		Vector3 fwd = transform.TransformDirection(Vector3.forward);
 		
 		// A non-positive range would stop the raycast from hitting anything, so it falls back to
 		// 100.
@@ -72,7 +72,7 @@ public class ThorHammer : Weapon
 		// The beam only runs while firing, within fireTime of Fire, with something straight ahead
 		// in range and a base target set. Any other frame takes the reset branch below.
 		if(isFiring == true &&  Time.time < startFire + fireTime && 
-		   Physics.Raycast(transform.position, rayOrigin, out hit, weaponDistance) && target != null)
+		   Physics.Raycast(transform.position, fwd, out hit, weaponDistance) && target != null)
 		{
 			if(targets.Count > 0)
 			{
