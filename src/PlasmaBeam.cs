@@ -195,33 +195,33 @@ public class PlasmaBeam : Weapon {
 					zOffset = Time.time * speed * 2.5564f;
 					for (int i = 0 ; i < lineRendPoints; i++)
 					{
-						Vector3 p;
+						Vector3 pos;
 						if(beamPosition != Vector3.zero)
 						{
-							p = Vector3.Lerp(muzzleJoint.transform.position, beamPosition + heightModifier, (1f/(lineRendPoints) * i));
+							pos = Vector3.Lerp(muzzleJoint.transform.position, beamPosition + heightModifier, (1f/(lineRendPoints) * i));
 						}
 						else
 						{
-							p = Vector3.Lerp(muzzleJoint.transform.position, target.position + heightModifier, (1f/(lineRendPoints) * i));	
+							pos = Vector3.Lerp(muzzleJoint.transform.position, target.position + heightModifier, (1f/(lineRendPoints) * i));	
 						}
 						
-						Vector3 d = new Vector3(noise.Noise(xOffset + p.x, xOffset + p.y, xOffset + p.z),
-									noise.Noise(yOffset + p.x , yOffset + p.y, yOffset + p.z),
-									noise.Noise(zOffset + p.x, zOffset + p.y, zOffset + p.z))/6.0f;
+						Vector3 offset = new Vector3(noise.Noise(xOffset + pos.x, xOffset + pos.y, xOffset + pos.z),
+									noise.Noise(yOffset + pos.x , yOffset + pos.y, yOffset + pos.z),
+									noise.Noise(zOffset + pos.x, zOffset + pos.y, zOffset + pos.z))/6.0f;
 						// Noise is scaled by how far along the line the point is, so the muzzle
 						// end stays fixed and the far end wobbles most.
-						p += d * scale * ( i * (1.0f/(lineRendPoints)));
+						pos += offset * scale * ( i * (1.0f/(lineRendPoints)));
 						
 						if(j == 1)
 						{
-							p += transform.forward + posOffset;
+							pos += transform.forward + posOffset;
 						}
 						if(j == 2)
 						{
-							p += transform.forward + (posOffset * -1.0f);
+							pos += transform.forward + (posOffset * -1.0f);
 						}
 						
-						lineRenderGroup[j].SetPosition(i, p);
+						lineRenderGroup[j].SetPosition(i, pos);
 					}
 				}
 			}
