@@ -11,7 +11,7 @@ public class GatlingGun : Weapon {
 	public GameObject weaponProjectile;
 	protected int bulletsFired;
 	public float projectileSpeed = 5f;
-	private float bulletsPerSecond = 0.35f;
+	private float interval = 0.35f;
 	
 	protected void Start () {
 		base.Start();
@@ -57,8 +57,8 @@ public class GatlingGun : Weapon {
 			projectileSpeed =  25f;
 			damage = _damage;
 			range = 14f;
-			// Interval in seconds between shots, passed to InvokeRepeating despite the name.
-			bulletsPerSecond = 0.35f;
+			// Interval in seconds between shots, passed to InvokeRepeating.
+			interval = 0.35f;
 		}
 	}
 	
@@ -78,7 +78,7 @@ public class GatlingGun : Weapon {
 		// second interval.
 		fireRate = Mathf.Round(weaponInfo.fireRate / 10f);
 		range = weaponInfo.range;
-		bulletsPerSecond = 2f / fireRate;
+		interval = 2f / fireRate;
 	}
 	
 	public override void CeaseFire()
@@ -110,7 +110,7 @@ public class GatlingGun : Weapon {
 				// The lead is measured from here, so the burst's first shot aims straight at the
 				// target.
 				lastPosition = target.position + new Vector3(0f, 2f, 0f);
-				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
+				InvokeRepeating("ShootGun", 0.01f, interval);
 				isFiring = true;
 			}
 		}
@@ -136,12 +136,12 @@ public class GatlingGun : Weapon {
 			bullet.gameObject.SetActive(true);
 			bullet.life = Time.time;
 			bullet.isActive = true;
-			Animation ejectAmin = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-			ejectAmin.Stop();
-			ejectAmin.Play();
+			Animation ejectAnim = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+			ejectAnim.Stop();
+			ejectAnim.Play();
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;
-			bullet.projectileLife = this.range / projectileSpeed;
+			bullet.projectileLife = range / projectileSpeed;
 			
 			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
@@ -158,8 +158,8 @@ public class GatlingGun : Weapon {
 			int direction = Random.Range(0, 2);
 			// Spread: at accuracy 0.65 the lerp factor falls in 0.65 to 1.0, blending the
 			// perpendicular into the forward direction; 1.0 gives no sideways drift.
-			float range =  1f - accuracy;
-			float randomAccuracy = Random.Range(0f, range);
+			float accuracyLeftOver =  1f - accuracy;
+			float randomAccuracy = Random.Range(0f, accuracyLeftOver);
 			
 			if(direction == 0)
 			{

@@ -102,11 +102,11 @@ public class LaserRifle : Weapon {
 			{
 				// Interval between shots in seconds, e.g. fireRate 4 fires every 0.5 seconds;
 				// fireRate 0 would divide by zero.
-				float bulletsPerSecond = (2f / fireRate);
+				float interval = (2f / fireRate);
 				// The lead is measured from here, so the burst's first shot aims straight at the
 				// target.
 				lastPosition = target.position + new Vector3(0f, 2f, 0f);
-				InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
+				InvokeRepeating("ShootGun", 0.01f, interval);
 				isFiring = true;
 			}
 		}
@@ -140,13 +140,13 @@ public class LaserRifle : Weapon {
 			}
 			else
 			{
-				Animation ejectAmin = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
-				ejectAmin.Stop();
-				ejectAmin.Play();
+				Animation ejectAnim = bullet.transform.Find("MODifyer").Find("Animator").GetComponent<Animation>();
+				ejectAnim.Stop();
+				ejectAnim.Play();
 			}
 			bullet.isActive = true;
 			bullet.gameObject.transform.position = muzzleJoint.transform.position;   
-			bullet.projectileLife = this.range / projectileSpeed;
+			bullet.projectileLife = range / projectileSpeed;
 			
 			// The lead is how far the target moved since the last shot, doubled below.
 			float rX = target.transform.position.x - lastPosition.x;
@@ -162,8 +162,8 @@ public class LaserRifle : Weapon {
 			Vector3 perpDirection = Vector3.Cross(enemyDirection, new Vector3(0f, 1f, 0f)).normalized;
 			// The spread goes to one side or the other: the integer overload gives 0 or 1.
 			int direction = Random.Range(0, 2);
-			float range =  1f - accuracy;
-			float randomAccuracy = Random.Range(0f, range);
+			float accuracyLeftOver =  1f - accuracy;
+			float randomAccuracy = Random.Range(0f, accuracyLeftOver);
 			
 			if(direction == 0)
 			{
