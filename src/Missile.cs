@@ -111,7 +111,7 @@ public class Missile : MonoBehaviour {
 		else if(enemyE != null)
 		{
 			Enemy enemy = enemyE.rootObject.GetComponent<Enemy>();
-			EnemyMonkey enemym = enemyE.rootObject.GetComponent<EnemyMonkey>();
+			EnemyMonkey monkey = enemyE.rootObject.GetComponent<EnemyMonkey>();
 			if(enemy != null)
 			{
 				if(enemy.isBoss)
@@ -123,15 +123,15 @@ public class Missile : MonoBehaviour {
 					enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemy.GetMaxHealth());
 				}
 			}
-			else if(enemym != null)
+			else if(monkey != null)
 			{
-				if(enemym.isBoss)
+				if(monkey.isBoss)
 				{
-					enemym.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth()*0.3f);	
+					monkey.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth()*0.3f);	
 				}
 				else
 				{
-					enemym.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth());	
+					monkey.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth());	
 				}			
 			}
 		}

@@ -213,7 +213,7 @@ public class Rocket : Ability {
 				float ratio = 1.0f - (distance / radius);
 
 				Enemy enemy = enemyE.rootObject.GetComponent<Enemy>();
-				EnemyMonkey enemym = enemyE.rootObject.GetComponent<EnemyMonkey>();
+				EnemyMonkey monkey = enemyE.rootObject.GetComponent<EnemyMonkey>();
 				if(enemy != null)
 				{
 					if(enemy.isBoss)
@@ -225,15 +225,15 @@ public class Rocket : Ability {
 						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemy.GetMaxHealth());
 					}
 				}
-				else if(enemym != null)
+				else if(monkey != null)
 				{
-					if(enemym.isBoss)
+					if(monkey.isBoss)
 					{
-						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth()*0.3f);
+						enemyE.rootObject.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth()*0.3f);
 					}
 					else
 					{
-						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth());
+						enemyE.rootObject.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth());
 					}
 				}
 			}
@@ -243,10 +243,10 @@ public class Rocket : Ability {
 			{
 				vehicleE.gameObject.SendMessage("TakeGrenadeDamage", vehicleE.GetMaxHealth()*0.75f);
 			}
-			VikingFemale vikF = hit.GetComponent<VikingFemale>();
-			if(vikF != null)
+			VikingFemale viking = hit.GetComponent<VikingFemale>();
+			if(viking != null)
 			{
-				vikF.gameObject.SendMessage("TakeGrenadeDamage");		
+				viking.gameObject.SendMessage("TakeGrenadeDamage");		
 			}
 		}
 	} 

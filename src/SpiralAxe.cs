@@ -35,7 +35,7 @@ public class SpiralAxe : Ability {
 		for(int i = 0; i < cManager.lvlEnemyContainer.Count; i++)
 		{
 			Enemy enemy = cManager.lvlEnemyContainer[i].GetComponent<Enemy>();
-			EnemyMonkey enemym = cManager.lvlEnemyContainer[i].GetComponent<EnemyMonkey>();
+			EnemyMonkey monkey = cManager.lvlEnemyContainer[i].GetComponent<EnemyMonkey>();
 			VehicleEnemy vehicle = cManager.lvlEnemyContainer[i].GetComponent<VehicleEnemy>();
 
 			if(enemy != null)
@@ -44,11 +44,11 @@ public class SpiralAxe : Ability {
 				enemy.priv_axeFX.name = "AxeEffect"; 
 				enemy.priv_axeFX.SetActive(false);
 			}
-			else if(enemym != null)
+			else if(monkey != null)
 			{
-				enemym.priv_axeFX = (GameObject)Instantiate(HitFXPrefab_1);
-				enemym.priv_axeFX.name = "AxeEffect"; 
-				enemym.priv_axeFX.SetActive(false);
+				monkey.priv_axeFX = (GameObject)Instantiate(HitFXPrefab_1);
+				monkey.priv_axeFX.name = "AxeEffect"; 
+				monkey.priv_axeFX.SetActive(false);
 			}
 			else if(vehicle != null)
 			{

@@ -86,7 +86,7 @@ public class WreckingBall : Ability {
 			if(enemyE != null)
 			{
 				Enemy enemy = enemyE.rootObject.GetComponent<Enemy>();
-				EnemyMonkey enemym = enemyE.rootObject.GetComponent<EnemyMonkey>();
+				EnemyMonkey monkey = enemyE.rootObject.GetComponent<EnemyMonkey>();
 				if(enemy != null)
 				{
 					if(enemy.isBoss)
@@ -100,15 +100,15 @@ public class WreckingBall : Ability {
 						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemy.GetMaxHealth()*0.7f);
 					}
 				}
-				else if(enemym != null)
+				else if(monkey != null)
 				{
-					if(enemym.isBoss)
+					if(monkey.isBoss)
 					{
-						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth()*0.25f);
+						enemyE.rootObject.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth()*0.25f);
 					}
 					else
 					{
-						enemyE.rootObject.SendMessage("TakeGrenadeDamage", enemym.GetMaxHealth()*0.7f);
+						enemyE.rootObject.SendMessage("TakeGrenadeDamage", monkey.GetMaxHealth()*0.7f);
 					}
 				}
 			}
