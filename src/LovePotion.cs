@@ -33,28 +33,28 @@ public class LovePotion : Ability {
         //Initialize enemies hit fx
         for (int i = 0; i < cManager.lvlEnemyContainer.Count; i++ )
         {
-            Enemy tempE = cManager.lvlEnemyContainer[i].GetComponent<Enemy>();
-            EnemyMonkey tempM = cManager.lvlEnemyContainer[i].GetComponent<EnemyMonkey>();
+            Enemy enemy = cManager.lvlEnemyContainer[i].GetComponent<Enemy>();
+            EnemyMonkey monkey = cManager.lvlEnemyContainer[i].GetComponent<EnemyMonkey>();
 
-            if(tempE != null)
+            if(enemy != null)
             {
-                tempE.priv_multiHeartFx = (GameObject)Instantiate(HitFXPrefab_1);
-                tempE.priv_multiHeartFx.name = "LoveHitEffect";
-                tempE.priv_multiHeartFx.SetActive(false);
+                enemy.priv_multiHeartFx = (GameObject)Instantiate(HitFXPrefab_1);
+                enemy.priv_multiHeartFx.name = "LoveHitEffect";
+                enemy.priv_multiHeartFx.SetActive(false);
 
-                tempE.priv_singleHeartFx = (GameObject)Instantiate(HitFXPrefab_2);
-                tempE.priv_singleHeartFx.name = "LoveHitEffect";
-                tempE.priv_singleHeartFx.SetActive(false);
+                enemy.priv_singleHeartFx = (GameObject)Instantiate(HitFXPrefab_2);
+                enemy.priv_singleHeartFx.name = "LoveHitEffect";
+                enemy.priv_singleHeartFx.SetActive(false);
             }
-            else if(tempM != null)
+            else if(monkey != null)
             {
-                tempM.priv_multiHeartFx = (GameObject)Instantiate(HitFXPrefab_1);
-                tempM.priv_multiHeartFx.name = "LoveHitEffect";
-                tempM.priv_multiHeartFx.SetActive(false);
+                monkey.priv_multiHeartFx = (GameObject)Instantiate(HitFXPrefab_1);
+                monkey.priv_multiHeartFx.name = "LoveHitEffect";
+                monkey.priv_multiHeartFx.SetActive(false);
 
-                tempM.priv_singleHeartFx = (GameObject)Instantiate(HitFXPrefab_2);
-                tempM.priv_singleHeartFx.name = "LoveHitEffect";
-                tempM.priv_singleHeartFx.SetActive(false);
+                monkey.priv_singleHeartFx = (GameObject)Instantiate(HitFXPrefab_2);
+                monkey.priv_singleHeartFx.name = "LoveHitEffect";
+                monkey.priv_singleHeartFx.SetActive(false);
             }
         }
 	
