@@ -161,8 +161,8 @@ public class Grenade : Ability {
 
     IEnumerator CleanupExplosion()
     {
-        Animation temp = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
-        while(temp.isPlaying)
+        Animation explosionAnim = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
+        while(explosionAnim.isPlaying)
         {
             yield return null;
         }

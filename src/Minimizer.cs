@@ -113,8 +113,8 @@ public class Minimizer : Ability {
 
     IEnumerator WaitForExplosionEnd()
     {
-        Animation temp = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
-        while (temp.isPlaying)
+        Animation explosionAnim = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
+        while (explosionAnim.isPlaying)
         {
             yield return null;
         }

@@ -132,9 +132,9 @@ public class Rocket : Ability {
 	IEnumerator WaitForExplosionEnd()
 	{
 		
-		Animation temp = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
+		Animation explosionAnim = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
 		
-		while(temp.isPlaying)
+		while(explosionAnim.isPlaying)
 		{
 			yield return null;	
 		}

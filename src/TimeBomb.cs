@@ -126,9 +126,9 @@ public class TimeBomb : Ability {
 	IEnumerator WaitForExplosionEnd()
 	{
 		
-		Animation temp = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
+		Animation explosionAnim = fusionexpl.transform.FindChild("MODifyer").FindChild("Animator").GetComponent<Animation>();
 		
-		while(temp.isPlaying)
+		while(explosionAnim.isPlaying)
 		{
 			yield return null;	
 		}
