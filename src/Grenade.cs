@@ -239,14 +239,14 @@ public class Grenade : Ability {
     {
         // Random angle, and a radius from the sum of two uniforms folded at 1, giving a triangular
         // spread centred in the circle; e.g. 0.7 + 0.6 = 1.3 gives 0.7 of the radius.
-        float r = 2.0f * Mathf.PI * Random.value;
+        float angle = 2.0f * Mathf.PI * Random.value;
         float u = Random.value + Random.value;
         float rad = u;
         // Folding keeps rad within 0..1 before scaling by radius.
         if (u > 1)
             rad = 2 - u;
         rad *= radius;
-        Vector2 offset = new Vector2(rad * Mathf.Cos(r), rad * Mathf.Sin(r));
+        Vector2 offset = new Vector2(rad * Mathf.Cos(angle), rad * Mathf.Sin(angle));
         abilityTarget += new Vector3(offset.x, 0, offset.y);
     }
 
