@@ -13,7 +13,7 @@ public class Hack : Actor {
 		
 		input.onTouchStart += OnTap;
 		
-		ftime= 5;
+		switchInterval= 5;
 		time = Time.time;
 	}
 	
@@ -30,12 +30,12 @@ public class Hack : Actor {
 		}
 	}
 	
-	private float ftime;
+	private float switchInterval;
 	private float time;
 	void Update(){
 		// Every five seconds z switches between two fixed values. The exact compare works only
 		// while nothing else moves z.
-		if(time+ftime < Time.time){
+		if(time+switchInterval < Time.time){
 			if(transform.position.z == 71.12332f)
 				transform.position =	new Vector3(transform.position.x, transform.position.y, 75.90853f);
 			else
