@@ -47,11 +47,11 @@ public class TimerObj : Objective
 
                 if (objType == ObjectiveType.Primary)
                 {
-                    icon = (GameObject)Instantiate((GameObject)Resources.Load("HUD/PrimaryIcon"));
+                    icon = (GameObject)Instantiate(Resources.Load("HUD/PrimaryIcon"));
                 }
                 else
                 {
-                    icon = (GameObject)Instantiate((GameObject)Resources.Load("HUD/SecondaryIcon"));
+                    icon = (GameObject)Instantiate(Resources.Load("HUD/SecondaryIcon"));
                 }
 
                 icon.transform.parent = UICamera.transform;
