@@ -232,20 +232,20 @@ public class TimerObj : Objective
         {
 
             killLevel = true;
-            GameObject MPQuadSpinner = GameObject.Find("MultiplayerObj");
-            if (MPQuadSpinner != null)
+            GameObject mpObj = GameObject.Find("MultiplayerObj");
+            if (mpObj != null)
             {
                 GameObject evacCanvas = GameObject.Find("Evacuation");
 
-                if (MPQuadSpinner.GetComponent<MultiplayerObj>().ReturnStarCount() > 0)
+                if (mpObj.GetComponent<MultiplayerObj>().ReturnStarCount() > 0)
                 {
                     if (evacCanvas != null)
                     {
-                        evacCanvas.SendMessage("ActivateMPSuccess", MPQuadSpinner.GetComponent<MultiplayerObj>().ReturnStarCount());
+                        evacCanvas.SendMessage("ActivateMPSuccess", mpObj.GetComponent<MultiplayerObj>().ReturnStarCount());
                     }
 
-                    GA.API.Design.NewEvent("Win Count: " + MPQuadSpinner.GetComponent<MultiplayerObj>().ReturnStarCount().ToString() + " Stars");
-                    FlurryBinding.logEvent("Win Count: " + MPQuadSpinner.GetComponent<MultiplayerObj>().ReturnStarCount().ToString() + " Stars", false);
+                    GA.API.Design.NewEvent("Win Count: " + mpObj.GetComponent<MultiplayerObj>().ReturnStarCount().ToString() + " Stars");
+                    FlurryBinding.logEvent("Win Count: " + mpObj.GetComponent<MultiplayerObj>().ReturnStarCount().ToString() + " Stars", false);
                 }
                 else
                 {
