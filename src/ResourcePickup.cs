@@ -92,7 +92,7 @@ public class ResourcePickup : Pickup {
                     }
                 }
                 //gold pickup
-                else if (pickupType == Pickups.Gold || (int)pickupType == 0)
+                else if (pickupType == Pickups.Gold || pickupType == Pickups.Antimatter)
                 {
                     if (Application.loadedLevelName == "Level 1-1")
                     {
@@ -113,7 +113,7 @@ public class ResourcePickup : Pickup {
 			// A GameObject tagged "Store" must exist or this throws.
 			GameObject.FindGameObjectWithTag("Store").BroadcastMessage("UpdateCurrency");
 
-			if(pickupType == Pickups.Gold || (int)pickupType == 0) {
+			if(pickupType == Pickups.Gold || pickupType == Pickups.Antimatter) {
                 // Currency pickups are deactivated and reported back rather than destroyed.
                 CleanUpResource(col);
             }
