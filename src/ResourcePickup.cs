@@ -99,9 +99,9 @@ public class ResourcePickup : Pickup {
                         GameObject tut = GameObject.FindGameObjectWithTag("Tutorial");
                         if(tut != null)
                         {
-                            TutorialManager tutOne = tut.GetComponent<TutorialManager>();
+                            TutorialManager tutManager = tut.GetComponent<TutorialManager>();
 
-                            if(tutOne != null)
+                            if(tutManager != null)
                             {
                                 GameObject combat = GameObject.Find("Combat Manager");
                                 combat.GetComponent<CombatManager>().CheckPickups();
