@@ -49,12 +49,12 @@ public class Pickup : InteractiveObject
         // Waits one tenth of a second before looking up the Combat Manager, so player and m_Combat
         // are unset until then.
         yield return new WaitForSeconds(0.1f);
-        GameObject p = GameObject.Find("Combat Manager");
-        if (p != null)
+        GameObject combat = GameObject.Find("Combat Manager");
+        if (combat != null)
         {
-            if (p.GetComponent<CombatManager>().getNextPlayer() != null)
-                player = p.GetComponent<CombatManager>().getNextPlayer().GetComponent<AstarAI>();
-            m_Combat = p.GetComponent<CombatManager>();
+            if (combat.GetComponent<CombatManager>().getNextPlayer() != null)
+                player = combat.GetComponent<CombatManager>().getNextPlayer().GetComponent<AstarAI>();
+            m_Combat = combat.GetComponent<CombatManager>();
         }
         
     }
@@ -78,19 +78,19 @@ public class Pickup : InteractiveObject
         // anyone.
         if (gesture.touchCount <= 1)
         {
-            Vector3 x = gesture.point;
+            Vector3 point = gesture.point;
 
             // A point of exactly zero is treated as a tap that hit nothing, and with no hero found
             // yet there is nobody to move, so no move is issued.
-            if ((x.x == 0 && x.y == 0 && x.z == 0) || player == null)
+            if ((point.x == 0 && point.y == 0 && point.z == 0) || player == null)
             {
                 return;
             }
 
-            player.DetermineTargetFormation(x);
+            player.DetermineTargetFormation(point);
 
             //Display Move Cursor
-            sph.transform.position = x + new Vector3(0,0.1f,0);
+            sph.transform.position = point + new Vector3(0,0.1f,0);
             sph.transform.localScale = new Vector3(.5f, .5f, .5f);
 
             // The previous shrink tween is killed first so two tweens never fight over the cursor
