@@ -34,7 +34,7 @@ public class Pickup : InteractiveObject
         input.onDoubleTap += OnTap;
         // CombatManager is looked up after a short delay, so player and m_Combat stay null for the
         // first 0.1 seconds.
-        StartCoroutine(Hack());
+        StartCoroutine(FindCombatManager());
         sph = GameObject.FindGameObjectWithTag("MoveCursor");
         // Only a clone of that exact prefab name gets 100; any other instance keeps its inspector
         // pickupValue.
@@ -44,7 +44,7 @@ public class Pickup : InteractiveObject
         }
     }
 	
-	private IEnumerator Hack()
+	private IEnumerator FindCombatManager()
     {
         // Waits one tenth of a second before looking up the Combat Manager, so player and m_Combat
         // are unset until then.
