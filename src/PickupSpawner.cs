@@ -15,7 +15,7 @@ public class PickupSpawner : MonoBehaviour
 	private List<MissionItem> items = new List<MissionItem>();
 	private List<int> quantities = new List<int>();
     private Color shadowColor = Color.gray;
-    private int i = 0;
+    private int itemIndex = 0;
     private bool isSpawned = false;
 
 	// Use this for initialization
@@ -136,15 +136,15 @@ public class PickupSpawner : MonoBehaviour
     {
         // Prefab names are "Pickups/Pickup_" plus the item name, e.g. "Pickups/Pickup_Magnet" for
         // an item named Magnet.
-        GameObject pickup = SpawnPickup("Pickups/Pickup_" + items[i].itemName, spawn_GO.transform.position - new Vector3(0, 1.5f ,0));
-        pickup.GetComponent<Pickup>().pickupValue = quantities[i];
+        GameObject pickup = SpawnPickup("Pickups/Pickup_" + items[itemIndex].itemName, spawn_GO.transform.position - new Vector3(0, 1.5f ,0));
+        pickup.GetComponent<Pickup>().pickupValue = quantities[itemIndex];
 
-        i++;
-        // After the last item, i, both lists and the repeating call are reset and the portal plays
+        itemIndex++;
+        // After the last item, itemIndex, both lists and the repeating call are reset and the portal plays
         // its closing clip.
-        if (i >= items.Count)
+        if (itemIndex >= items.Count)
         {
-            i = 0;
+            itemIndex = 0;
             items.Clear();
             quantities.Clear();
 
