@@ -21,9 +21,9 @@ public class TutorialTrigger : MonoBehaviour
         // remove itself.
         yield return new WaitForEndOfFrame();
 
-        GameObject temp = GameObject.FindGameObjectWithTag("Tutorial");
+        GameObject tutorialObject = GameObject.FindGameObjectWithTag("Tutorial");
 
-        if( temp == null )
+        if( tutorialObject == null )
         {
             yield return null;
             Destroy(this.gameObject);
@@ -36,10 +36,10 @@ public class TutorialTrigger : MonoBehaviour
         // counts.
         if (other.gameObject.layer == 16 || other.gameObject.layer == 20)
         {
-            GameObject temp = GameObject.FindGameObjectWithTag("Tutorial");
-            if (temp != null)
+            GameObject tutorialObject = GameObject.FindGameObjectWithTag("Tutorial");
+            if (tutorialObject != null)
             {
-                tutorial = temp.GetComponent<TutorialManager>();
+                tutorial = tutorialObject.GetComponent<TutorialManager>();
             }
 
             if (tutorial != null && tutorial.GetCurrentStep().m_Action == m_Action)
@@ -54,10 +54,10 @@ public class TutorialTrigger : MonoBehaviour
     {
         if (other.gameObject.layer == 16 || other.gameObject.layer == 20)
         {
-            GameObject temp = GameObject.FindGameObjectWithTag("Tutorial");
-            if (temp != null)
+            GameObject tutorialObject = GameObject.FindGameObjectWithTag("Tutorial");
+            if (tutorialObject != null)
             {
-                tutorial = temp.GetComponent<TutorialManager>();
+                tutorial = tutorialObject.GetComponent<TutorialManager>();
             }
 
             if (tutorial != null && tutorial.GetCurrentStep().m_Action == m_Action)
