@@ -147,8 +147,7 @@ public class Pickup : InteractiveObject
         {
             // Without m_model a child named "Points" must exist, or FindChild returns null and
             // this throws.
-            Transform tm = this.transform.FindChild("Points");
-            tm.gameObject.SetActive(false);
+            this.transform.FindChild("Points").gameObject.SetActive(false);
         }
         m_pickupEffect.SetActive(true);
 
@@ -180,8 +179,7 @@ public class Pickup : InteractiveObject
         }
         else
         {
-            Transform tm = this.transform.FindChild("Points");
-            tm.gameObject.SetActive(false);
+            this.transform.FindChild("Points").gameObject.SetActive(false);
         }
         m_pickupEffect.SetActive(true);
        
@@ -269,8 +267,7 @@ public class Pickup : InteractiveObject
         }
         else
         {
-            Transform tm = this.transform.FindChild("Points");
-            tm.gameObject.SetActive(false);
+            this.transform.FindChild("Points").gameObject.SetActive(false);
         }
         m_pickupEffect.SetActive(true);
         
