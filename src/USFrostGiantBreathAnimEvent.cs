@@ -16,8 +16,8 @@ public class USFrostGiantBreathAnimEvent : USEventBase
 	/// </summary>
 	public override void FireEvent( )
 	{
-		if( ((EnemyPathing)AffectedObject.GetComponent<GiantPathing>()).anim != null )
-			((EnemyPathing)AffectedObject.GetComponent<GiantPathing>()).anim.Play("Roar");
+		if( AffectedObject.GetComponent<GiantPathing>().anim != null )
+			AffectedObject.GetComponent<GiantPathing>().anim.Play("Roar");
 	}
 	
 	public override void ProcessEvent (float deltaTime)
