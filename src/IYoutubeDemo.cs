@@ -39,11 +39,11 @@ public class IYoutubeDemo : MonoBehaviour
 	private float GetWidthByRatio( float ratio )
 	{
 		// Scales a size laid out for 480 x 320. On a screen 960 wide, a ratio of 10 gives 20.
-		return ((float)Screen.width/m_overrideWidth) * ratio;
+		return (Screen.width/m_overrideWidth) * ratio;
 	}
 	
 	private float GetHeightByRatio( float ratio )
 	{
-		return ((float)Screen.height/m_overrideHeight) * ratio;
+		return (Screen.height/m_overrideHeight) * ratio;
 	}
 }
