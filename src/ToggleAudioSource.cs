@@ -15,8 +15,7 @@ public class ToggleAudioSource : USEventBase {
 	{
 		// Requires an AudioSource on the affected object; enabled sets its state directly rather
 		// than flipping it.
-		AudioSource g = AffectedObject.GetComponent<AudioSource>();
-		g.enabled = enabled;
+		AffectedObject.GetComponent<AudioSource>().enabled = enabled;
 	}
 							
 	public override void ProcessEvent (float deltaTime)
