@@ -36,8 +36,7 @@ public class ChatParticipant : MonoBehaviour
 		mText = go.GetComponentInChildren<HUDText>();
 
 		// The label tracks this transform on screen.
-		var tw = go.AddComponent<UIFollowTarget>();
-		tw.target = transform;
+		go.AddComponent<UIFollowTarget>().target = transform;
 
 		if (ChatManager.instance != null)
 		{
