@@ -60,10 +60,10 @@ public static class BaseScene
 		noInternet.GetComponent<NoInternetManager>().warning.SetActive(false);
 		if(tutorial != null)
 		{
-			MPTutorialManager t = new GameObject("MPTutorialManager").AddComponent<MPTutorialManager>();
-			t.actions = tutorial;
-			t.texts = tutorial.Select(a => a.ToString()).ToArray();
-			t.popupLabel = Child(t.gameObject, "Popup").AddComponent<UILabel>();
+			MPTutorialManager tutorialManager = new GameObject("MPTutorialManager").AddComponent<MPTutorialManager>();
+			tutorialManager.actions = tutorial;
+			tutorialManager.texts = tutorial.Select(a => a.ToString()).ToArray();
+			tutorialManager.popupLabel = Child(tutorialManager.gameObject, "Popup").AddComponent<UILabel>();
 		}
 		if(isEditor)
 		{
