@@ -1,4 +1,4 @@
-// Tests of issue 11: mission progress, rewards and side arms kept by MissionController.
+// Tests of mission progress, rewards and side arms kept by MissionController.
 using System.Linq;
 using UnityEngine;
 using Xunit;

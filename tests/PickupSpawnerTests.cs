@@ -1,4 +1,4 @@
-// Tests of the items dropped through the portal (issue 10): PickupSpawner's magnet and Astral Giant drops.
+// Tests of the items dropped through the portal: PickupSpawner's magnet and Astral Giant drops.
 using UnityEngine;
 using Xunit;
 

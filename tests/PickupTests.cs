@@ -1,4 +1,4 @@
-// Tests of pickups and status effects (issue 9): heroes walking into pickups, taps on them, and the effects they give.
+// Tests of pickups and status effects: heroes walking into pickups, taps on them, and the effects they give.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

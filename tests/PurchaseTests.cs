@@ -1,4 +1,4 @@
-// Tests of the in-app purchases and store items (issue 20): IAPManager on the billing stand-in, and
+// Tests of the in-app purchases and store items: IAPManager on the billing stand-in, and
 // the weapons' ownership, price and level values as ItemManager loads and saves them.
 using UnityEngine;
 using Xunit;

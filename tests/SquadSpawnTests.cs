@@ -1,4 +1,4 @@
-// Tests of issue 12: the squad and its abilities spawned by MissionController when a level starts.
+// Tests of the squad and its abilities spawned by MissionController when a level starts.
 using System.Linq;
 using UnityEngine;
 using PlayerIOClient;
