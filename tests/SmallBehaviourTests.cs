@@ -34,7 +34,7 @@ public class SmallBehaviourTests
 	}
 
 	[Fact]
-	public void LightFlickerKeepsTheIntensityBetweenOneAndAHalfAnd185()
+	public void LightFlickerKeepsTheIntensityBetween1Point5And1Point85()
 	{
 		TestKit.Fresh();
 		Light lamp = null;
