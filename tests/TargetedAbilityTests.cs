@@ -7,7 +7,7 @@ using Xunit;
 
 public class TargetedAbilityTests
 {
-	static readonly Vector3 P = new Vector3(0f, 0f, 20f), Empty = new Vector3(-40f, 0f, -40f);
+	static readonly Vector3 Point = new Vector3(0f, 0f, 20f), Empty = new Vector3(-40f, 0f, -40f);
 
 	static GameObject Child(GameObject parent, string name)
 	{
@@ -50,7 +50,7 @@ public class TargetedAbilityTests
 	}
 
 	// A level with a hero, the camera, the HUD containers, the ground (layer 8), a boss, an Enemy,
-	// an EnemyMonkey, a vehicle and a tower around P, and an enemy far off; the MissionController
+	// an EnemyMonkey, a vehicle and a tower around Point, and an enemy far off; the MissionController
 	// spawns the ability and its HUD handler from their prefabs.
 	static void Level(string name, float damage, float radius, float length, Action<GameObject> build)
 	{
@@ -71,12 +71,12 @@ public class TargetedAbilityTests
 			new GameObject("AbilityContainer");
 			Child(new GameObject("AbilityHandlerContainer"), "Crosshairs");
 			Box("Ground", 8, new Vector3(0f, -0.5f, 0f), new Vector3(400f, 1f, 400f));
-			Foe<Enemy>("Boss", P + Vector3.forward * 2f).isBoss = true;
-			Foe<Enemy>("Enemy", P + Vector3.right * 2f);
-			Foe<EnemyMonkey>("Monkey", P + Vector3.left * 2f);
-			Box("Vehicle", 15, P + Vector3.back * 2f, Vector3.one * 2f).AddComponent<VehicleEnemy>();
-			Box("Tower", 22, P + new Vector3(3f, 0f, 3f), new Vector3(2f, 4f, 2f)).AddComponent<TowerObject>();
-			Foe<Enemy>("Far", P + Vector3.forward * 40f);
+			Foe<Enemy>("Boss", Point + Vector3.forward * 2f).isBoss = true;
+			Foe<Enemy>("Enemy", Point + Vector3.right * 2f);
+			Foe<EnemyMonkey>("Monkey", Point + Vector3.left * 2f);
+			Box("Vehicle", 15, Point + Vector3.back * 2f, Vector3.one * 2f).AddComponent<VehicleEnemy>();
+			Box("Tower", 22, Point + new Vector3(3f, 0f, 3f), new Vector3(2f, 4f, 2f)).AddComponent<TowerObject>();
+			Foe<Enemy>("Far", Point + Vector3.forward * 40f);
 		});
 		Host.Load("Level");
 		MissionController mission = new GameObject("MissionController").AddComponent<MissionController>();
@@ -101,7 +101,7 @@ public class TargetedAbilityTests
 			w.wreckFx = Anim(Child(g, "Fx"), "ANM_Wreck");
 			w.audioEffect = g.AddComponent<AudioSource>();
 		});
-		Release(P);
+		Release(Point);
 		Host.Run(0.9f);
 		Assert.Equal(100f, Hp("Enemy"));
 		Host.Run(0.2f);
@@ -113,7 +113,7 @@ public class TargetedAbilityTests
 		WreckingBall ball = GameObject.Find("WreckingBall").GetComponent<WreckingBall>();
 		Assert.False(ball.isActive);
 		Assert.Equal(Vector3.zero, ball.transform.position);
-		Release(P);
+		Release(Point);
 		Host.Run(1.1f);
 		Assert.Equal(new[] { 50f, 0f, 0f, 0f }, new[] { Hp("Boss"), Hp("Enemy"), Hp("Monkey"), Hp("Vehicle") });
 		Assert.True(GameObject.Find("Tower").GetComponent<TowerObject>().isDestroyed);
@@ -135,7 +135,7 @@ public class TargetedAbilityTests
 		Host.Run(3f);
 		Assert.False(kite.isActive);
 
-		Release(P);
+		Release(Point);
 		Host.Run(1.3f);
 		float[] hp = { Hp("Boss"), Hp("Enemy"), Hp("Monkey"), Hp("Vehicle") };
 		Assert.All(hp, h => Assert.Equal(100f, h));
@@ -177,7 +177,7 @@ public class TargetedAbilityTests
 			}
 		});
 		HeatSeekingMissile hsm = GameObject.Find("HeatSeekingMissile").GetComponent<HeatSeekingMissile>();
-		Release(P);
+		Release(Point);
 		// Layers 15 and 22 within 25 units (not the ground, not the far enemy); the sixth missile
 		// has no target of its own and takes the first.
 		Assert.Equal(new[] { "BossBody", "EnemyBody", "MonkeyBody", "Vehicle", "Tower", "BossBody" },
@@ -207,12 +207,12 @@ public class TargetedAbilityTests
 		// Cast again before the last cast is parked: this volley still lands.
 		Release(Empty);
 		Host.Run(2.6f);
-		Release(P);
+		Release(Point);
 		Host.Run(1.5f);
 		Assert.Equal(new[] { 0f, 0f }, new[] { Hp("Boss"), Hp("Vehicle") });
 
 		// The ability goes away while a cast is under way: the foe it aimed at stays.
-		Release(P + Vector3.forward * 40f);
+		Release(Point + Vector3.forward * 40f);
 		UnityEngine.Object.Destroy(hsm.gameObject);
 		Host.Run(0.1f);
 		Assert.NotNull(GameObject.Find("FarBody"));
