@@ -325,7 +325,7 @@ namespace UnityEngine
 			}
 			finally { Host.deferAwake--; }
 			Host.FlushAwake();
-			return original is GameObject ? (Object)root : (Object)map[original];
+			return original is GameObject ? root : (Object)map[original];
 		}
 
 		static GameObject CopyObject(GameObject src, Transform parent, Dictionary<object, object> map)
