@@ -52,7 +52,7 @@ namespace Holoville.HOTween
 	{
 		object target;
 		float duration, elapsed;
-		TweenParms p;
+		TweenParms parms;
 		float[][] start, end;
 		bool killed;
 
@@ -60,7 +60,7 @@ namespace Holoville.HOTween
 		{
 			this.target = target;
 			this.duration = duration;
-			p = parms;
+			this.parms = parms;
 		}
 
 		public void Kill ()
@@ -72,26 +72,26 @@ namespace Holoville.HOTween
 		internal bool Step (float dt)
 		{
 			if (killed || (target is UnityEngine.Object && (UnityEngine.Object)target == null)) return true;
-			int n = p.names.Count;
+			int n = parms.names.Count;
 			if (start == null)
 			{
 				start = new float[n][];
 				end = new float[n][];
 				for (int i = 0; i < n; i++)
 				{
-					start[i] = Split(Get(p.names[i]));
-					end[i] = Split(p.values[i]);
-					if (p.relatives[i]) for (int k = 0; k < end[i].Length; k++) end[i][k] += start[i][k];
+					start[i] = Split(Get(parms.names[i]));
+					end[i] = Split(parms.values[i]);
+					if (parms.relatives[i]) for (int k = 0; k < end[i].Length; k++) end[i][k] += start[i][k];
 				}
 			}
 			elapsed += dt;
 			float t = duration > 0f ? Math.Min(elapsed / duration, 1f) : 1f;
-			float f = p.ease == EaseType.EaseInQuad ? t * t : t * (2f - t);
+			float f = parms.ease == EaseType.EaseInQuad ? t * t : t * (2f - t);
 			for (int i = 0; i < n; i++)
 			{
 				float[] v = new float[start[i].Length];
 				for (int k = 0; k < v.Length; k++) v[k] = start[i][k] + (end[i][k] - start[i][k]) * f;
-				Set(p.names[i], v);
+				Set(parms.names[i], v);
 			}
 			return t >= 1f;
 		}
@@ -145,14 +145,14 @@ namespace Holoville.HOTween
 	/// Runs its tweeners and pauses one after another once played.
 	public class Sequence
 	{
-		SequenceParms p;
+		SequenceParms parms;
 		List<object> items = new List<object>();
 		int index;
 		float waited;
 
 		public Sequence (SequenceParms parms)
 		{
-			p = parms;
+			this.parms = parms;
 		}
 
 		/// The tweener now runs only as part of this sequence.
@@ -185,7 +185,7 @@ namespace Holoville.HOTween
 					waited = 0f;
 				}
 			}
-			if (p.onComplete != null) p.onComplete();
+			if (parms.onComplete != null) parms.onComplete();
 			return true;
 		}
 	}
