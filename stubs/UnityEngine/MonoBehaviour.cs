@@ -47,16 +47,16 @@ namespace UnityEngine
 
 	public partial class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator routine) { return Start(routine, null); }
+		public Coroutine StartCoroutine(IEnumerator routine) { return StartRoutine(routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			System.Reflection.MethodInfo m = Messages.Find(GetType(), methodName).FirstOrDefault();
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			IEnumerator e = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-			return Start(e, methodName);
+			return StartRoutine(e, methodName);
 		}
-		Coroutine Start(IEnumerator routine, string name)
+		Coroutine StartRoutine(IEnumerator routine, string name)
 		{
 			Coroutine c = new Coroutine { owner = this, methodName = name };
 			c.stack.Push(routine);
