@@ -49,9 +49,7 @@ public class PickupSpawner : MonoBehaviour
 	/// </summary>
 	public GameObject SpawnPickup(string itemPath, Vector3 location)
 	{
-		GameObject go = Resources.Load(itemPath) as GameObject;
-		GameObject pickup = Instantiate(go, location, Quaternion.identity) as GameObject;
-		return pickup;
+		return Instantiate(Resources.Load(itemPath), location, Quaternion.identity) as GameObject;
 	}
 
 	public GameObject SpawnPickup(GameObject itemGO, Vector3 location)

@@ -728,8 +728,7 @@ public class UpgradeStatCollection : MonoBehaviour {
 		// only when the new prefab has a ProductionCollection. In that case, this object must have
 		// one too.
 		if(upgradeObj != string.Empty) {
-			GameObject resource = 	Resources.Load("Destructible Buildings/" + upgradeObj) as GameObject;
-			GameObject newBuild = 	Instantiate(resource, transform.position, transform.rotation) as GameObject;
+			GameObject newBuild = 	Instantiate(Resources.Load("Destructible Buildings/" + upgradeObj), transform.position, transform.rotation) as GameObject;
 			newBuild.transform.parent = this.transform.parent;
 			if(newBuild.GetComponent<ProductionCollection>() != null) {
 				newBuild.GetComponent<UpgradeStatCollection>().TranferStats(currentIndex,
